@@ -14,7 +14,7 @@ namespace Editor
 		/// Relative to the working directory at start-up, so the config file moves with the launch
 		/// directory.
 		/// </summary>
-		public string	m_Path			=System.Environment.CurrentDirectory+"\\";
+		public string	m_Path			=System.Environment.CurrentDirectory+System.IO.Path.DirectorySeparatorChar;
 		public string	m_FileName	="config.xml";
 
 		public int 	m_MainWindowLeft		=0;

@@ -13,6 +13,17 @@ namespace Editor
         private LogicManager m_LogicManager;
 
         /// <summary>
+        /// The panel stays hidden on the canvas until a drag starts.
+        /// </summary>
+        public LogicDragLine(LogicManager manager, Panel background)
+        {
+            m_LogicManager = manager;
+            m_DragPanel = new Panel();
+            m_DragPanel.Visible = false;
+            background.Controls.Add(m_DragPanel);
+        }
+
+        /// <summary>
         /// Copies the source handle's colour, size and position; SendToBack keeps it under the
         /// moving handle.
         /// </summary>

@@ -40,6 +40,18 @@ namespace Editor
 		private System.Windows.Forms.Timer RepaintTimer;
 		private System.ComponentModel.IContainer components;
 
+		public LogicEditor(MainForm mainForm, string groupsID)
+		{
+			m_MainForm = mainForm;
+			m_GroupsID = groupsID;
+			m_ArrayList = new ArrayList();
+			m_LogicDataPassing = new string[] { "", "", "", "" };
+
+			InitializeComponent();
+
+			m_LogicManager = new LogicManager(this, LogicBackground, EditorColorDialog);
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )

@@ -21,6 +21,19 @@ namespace Editor
         public Panel m_ClickPanel;
         Size  m_OriginalSize;
 
+        public LogicLinkDiamond(LogicObjectLinker outputObj, LogicObjectLinker inputObj)
+        {
+            m_OutputObj = outputObj;
+            m_InputObj = inputObj;
+            m_OriginalSize = new Size(12, 12);
+            m_ClickPanel = new Panel();
+            m_ClickPanel.Size = m_OriginalSize;
+            m_ClickPanel.MouseDown += new MouseEventHandler(LogicLinkDiamond_MouseDown);
+            m_OutputObj.m_ParentPanel.Controls.Add(m_ClickPanel);
+            m_ClickPanel.BringToFront();
+            Refresh();
+        }
+
         public void Refresh()
         {
             // Zoom-out amount; sizes scale by (1 - scale), as in LogicObjectLinker.Scale.

@@ -30,6 +30,18 @@ namespace Editor
 
         private LogicLinkDiamond m_HighlightedLink;
 
+        public LogicManager(LogicEditor editor, Panel background, ColorDialog colorDialog)
+        {
+            m_Editor = editor;
+            m_Background = background;
+            m_ColorDialog = colorDialog;
+            m_LogicObjects = new ArrayList();
+            m_Extents = background.Size;
+            m_CurrentScale = 0f;
+            m_LogicObjectContextMenu = new ContextMenu();
+            m_DragPanel = new LogicDragLine(this, background);
+        }
+
         //------------------------------------------------------------------------------------------------------------------------
 
         public void SmartRefresh()

@@ -38,6 +38,69 @@ using System.Collections.Generic;
 		private LogicObjectLinker m_ObjectLinking;
 		private System.Drawing.Pen m_PenToDraw;
 
+		/// <summary>
+		/// Puts the box on the canvas at x, y with a handle for each input event of the object on
+		/// its left and each output event on its right. name is the object id, logicName the logic
+		/// instance id in the group.
+		/// </summary>
+		public LogicObject(LogicManager manager, string name, string logicName, string className, Panel background, int x, int y)
+		{
+			m_LogicManager = manager;
+			m_Name = name;
+			m_LogicName = logicName;
+			m_ClassName = className;
+			m_VisualName = UIFramework.GetObjectName(name);
+			m_ColorStateNormal = Color.LightSteelBlue;
+			m_PenToDraw = new Pen(Color.Blue, 2);
+			m_EventsSet = new ArrayList();
+			m_EventsOn = new ArrayList();
+			m_OutputMethods = new ArrayList();
+			m_InputMethods = new ArrayList();
+			m_OriginalPosition = new Point(x, y);
+			m_OriginalSize = new Size(120, 90);
+
+			m_LogicPanel = new Panel();
+			m_LogicPanel.BorderStyle = BorderStyle.FixedSingle;
+			m_LogicPanel.BackColor = m_ColorStateNormal;
+			m_LogicPanel.Location = m_OriginalPosition;
+			m_LogicPanel.Size = m_OriginalSize;
+
+			m_ObjectTitle = new Label();
+			m_ObjectTitle.Location = new Point(0, 0);
+			m_ObjectTitle.Size = new Size(m_OriginalSize.Width, 16);
+			m_ObjectTitle.TextAlign = ContentAlignment.MiddleCenter;
+			m_ObjectTitle.Text = m_VisualName;
+			m_LogicPanel.Controls.Add(m_ObjectTitle);
+
+			foreach(Control control in new Control[] { m_LogicPanel, m_ObjectTitle })
+			{
+				control.MouseDown += new MouseEventHandler(LogicPanelObjectInstance_MouseDown);
+				control.MouseMove += new MouseEventHandler(LogicPanelObjectInstance_MouseMove);
+				control.MouseUp += new MouseEventHandler(LogicPanelObjectInstance_MouseUp);
+				control.MouseEnter += new EventHandler(LogicPanelObjectInstance_MouseEnter);
+			}
+			background.Controls.Add(m_LogicPanel);
+
+			string[] inputs = UIFramework.GetObjectInputEvents(name);
+			if (inputs != null)
+			{
+				foreach (string input in inputs)
+				{
+					m_InputMethods.Add(new LogicObjectLinker(this, input, true));
+				}
+			}
+			string[] outputs = UIFramework.GetObjectOutputEvents(name);
+			if (outputs != null)
+			{
+				foreach (string output in outputs)
+				{
+					m_OutputMethods.Add(new LogicObjectLinker(this, output, false));
+				}
+			}
+
+			Scale(m_LogicManager.m_CurrentScale);
+		}
+
 
         /// <summary>
         /// Invokes every output linker, whether it is visible or not.

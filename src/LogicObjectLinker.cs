@@ -89,6 +89,43 @@ namespace Editor
         int m_OffsetY;
 
         /// <summary>
+        /// A handle with its title on the canvas, beside the parent object's box: inputs on the
+        /// left, outputs on the right.
+        /// </summary>
+        public LogicObjectLinker(LogicObject parentObject, string name, bool leftSide)
+        {
+            m_ParentObject = parentObject;
+            m_OuputInputName = name;
+            m_LeftSide = leftSide;
+            m_Visible = true;
+            m_ParentPanel = parentObject.m_LogicManager.m_Background;
+            m_RelativePanel = parentObject.m_LogicPanel;
+            m_ColorDialog = parentObject.m_LogicManager.m_ColorDialog;
+            m_DragLine = parentObject.m_LogicManager.m_DragPanel;
+            m_LinkingTo = new ArrayList();
+            m_LinkedTo = new ArrayList();
+            m_LinksLogic = new ArrayList();
+
+            m_OriginalSize = new Size(10, 10);
+            m_MethodPanel = new Panel();
+            m_MethodPanel.Size = m_OriginalSize;
+            m_MethodPanel.BorderStyle = BorderStyle.FixedSingle;
+            m_MethodPanel.BackColor = leftSide ? Color.Red : Color.Blue;
+            m_MethodPanel.MouseDown += new MouseEventHandler(m_MethodPanel_MouseDown);
+            m_MethodPanel.MouseMove += new MouseEventHandler(m_MethodPanel_MouseMove);
+            m_MethodPanel.MouseUp += new MouseEventHandler(m_MethodPanel_MouseUp);
+
+            m_OriginalFontSize = new Size(70, 14);
+            m_ObjectTitle = new Label();
+            m_ObjectTitle.Size = m_OriginalFontSize;
+            m_ObjectTitle.Text = name;
+            m_ObjectTitle.TextAlign = leftSide ? ContentAlignment.MiddleRight : ContentAlignment.MiddleLeft;
+
+            m_ParentPanel.Controls.Add(m_MethodPanel);
+            m_ParentPanel.Controls.Add(m_ObjectTitle);
+        }
+
+        /// <summary>
         /// Fires this output event on the object through UIFramework, keyed by group, logic name
         /// and event name.
         /// </summary>

@@ -962,7 +962,7 @@ namespace Editor
 			// has closed, and a new process in the current directory opens that file.
 			if(m_FileToLoadNext != "")
 			{
-				System.Diagnostics.Process.Start(System.Environment.CurrentDirectory + "\\Editor.exe", m_FileToLoadNext);
+				System.Diagnostics.Process.Start(System.Environment.CurrentDirectory + Path.DirectorySeparatorChar + "Editor.exe", m_FileToLoadNext);
 			}
 		}
 
@@ -979,7 +979,7 @@ namespace Editor
 
 			// The splash image is optional. Without logo.bmp in the current directory nothing is
 			// shown.
-			String filename = System.Environment.CurrentDirectory + "\\logo.bmp";
+			String filename = System.Environment.CurrentDirectory + Path.DirectorySeparatorChar + "logo.bmp";
 
 			FileInfo fi = new FileInfo(filename);
 			
@@ -1560,7 +1560,7 @@ namespace Editor
 			if((filename.Length > 0) && (CheckDirectory(filename) == true))
 			{
 				// The folder browser starts in the XML file's folder.
-				folderBrowserDialog1.SelectedPath		= filename.Substring(0, filename.LastIndexOf('\\'));
+				folderBrowserDialog1.SelectedPath		= filename.Substring(0, filename.LastIndexOf(Path.DirectorySeparatorChar));
 
 				folderBrowserDialog1.ShowNewFolderButton = false;
 				folderBrowserDialog1.Description		= "Select image path";
@@ -1569,7 +1569,7 @@ namespace Editor
 
 				if((path.Length > 0) && (CheckDirectory(path) == true))
 				{
-					UIFramework.LoadImageData(filename, path + @"\");
+					UIFramework.LoadImageData(filename, path + Path.DirectorySeparatorChar);
 					this.RebuildClassDefinitions();
 				}
 			}
@@ -1772,7 +1772,7 @@ namespace Editor
 			String filename = openFileDialog1.FileName;
 			if((filename.Length > 0) && (CheckDirectory(filename) == true))
 			{
-				folderBrowserDialog1.SelectedPath		= filename.Substring(0, filename.LastIndexOf('\\'));
+				folderBrowserDialog1.SelectedPath		= filename.Substring(0, filename.LastIndexOf(Path.DirectorySeparatorChar));
 
 				folderBrowserDialog1.ShowNewFolderButton = false;
 				folderBrowserDialog1.Description		= "Select image path";
@@ -1781,10 +1781,10 @@ namespace Editor
 
 				if((path.Length > 0) && (CheckDirectory(path) == true))
 				{
-					String fileonly			= filename.Substring(filename.LastIndexOf('\\') + 1);
+					String fileonly			= filename.Substring(filename.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 					fileonly				= fileonly.Substring(0, fileonly.IndexOf('.'));
 
-					UIFramework.LoadFontData(fileonly, filename, path + @"\");
+					UIFramework.LoadFontData(fileonly, filename, path + Path.DirectorySeparatorChar);
 					this.RebuildClassDefinitions();
 				}
 			}
@@ -2886,9 +2886,9 @@ namespace Editor
 
 			if(workingpath != "")
 			{
-				// The working path ends with a backslash, so cutting at the last one gives the
-				// folder itself: "C:\Game\Data\" starts the browser at "C:\Game\Data".
-				folderBrowserDialog1.SelectedPath		= workingpath.Substring(0, workingpath.LastIndexOf('\\'));
+				// The working path ends with a directory separator, so cutting at the last one gives
+				// the folder itself: "/game/data/" starts the browser at "/game/data".
+				folderBrowserDialog1.SelectedPath		= workingpath.Substring(0, workingpath.LastIndexOf(Path.DirectorySeparatorChar));
 			}
 
 			folderBrowserDialog1.ShowNewFolderButton= false;
@@ -2898,9 +2898,9 @@ namespace Editor
 
 			if(path != "")
 			{
-				// The working path is passed with a trailing backslash, as in the other import
-				// calls.
-				UIFramework.SetWorkingPath(path + @"\");
+				// The working path is passed with a trailing directory separator, as in the other
+				// import calls.
+				UIFramework.SetWorkingPath(path + Path.DirectorySeparatorChar);
 			}
 		}
 		private bool CheckDirectory(String path)
@@ -3151,7 +3151,7 @@ namespace Editor
 
 			if(workingpath != "")
 			{
-				folderBrowserDialog1.SelectedPath		= workingpath.Substring(0, workingpath.LastIndexOf('\\'));
+				folderBrowserDialog1.SelectedPath		= workingpath.Substring(0, workingpath.LastIndexOf(Path.DirectorySeparatorChar));
 			}
 
 			folderBrowserDialog1.ShowNewFolderButton= false;
@@ -3161,7 +3161,7 @@ namespace Editor
 
 			if(path != "")
 			{
-				UIFramework.SetWorkingPathForce(path + @"\");
+				UIFramework.SetWorkingPathForce(path + Path.DirectorySeparatorChar);
 				this.loadLayout(sender, e);
 			}
 		}

@@ -39,6 +39,15 @@ namespace Editor
     private Point pointAt = new Point();
     private EditorOptions m_EditorOptions;
 
+    public WindowDrag(MainForm main, EditorOptions options)
+    {
+      mainForm = main;
+      m_EditorOptions = options;
+      // The view box keeps the render size's aspect, and the offsets sent are scaled to it.
+      windowRec = new Rectangle(0, 0, options.m_RenderWindowWidth, options.m_RenderWindowHeight);
+      InitializeComponent();
+    }
+
     protected override void Dispose(bool disposing)
 		{
 			base.Dispose(disposing);
