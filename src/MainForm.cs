@@ -139,6 +139,11 @@ namespace Editor
 			Ready = true;
 			LoadWindowLayout();
 			this.IntroImageTimer.Start();
+
+			// A file given on the command line, as by the restart in Main, is opened now.
+			String fileToLoad		= m_FileToLoadNext;
+			m_FileToLoadNext		= "";
+			LoadLevel(fileToLoad);
 		}
 
 		private ArrayList		m_LogicWindows = new ArrayList(10);
@@ -956,13 +961,14 @@ namespace Editor
 		[STAThread]
 		static void Main(string[] cmdLine)
 		{
+			if(cmdLine.Length > 0) m_FileToLoadNext = cmdLine[0];
 			Application.Run(new MainForm());
 
 			// LoadLevel sets this when a second file is requested while one is open. This instance
 			// has closed, and a new process in the current directory opens that file.
 			if(m_FileToLoadNext != "")
 			{
-				System.Diagnostics.Process.Start(System.Environment.CurrentDirectory + Path.DirectorySeparatorChar + "Editor.exe", m_FileToLoadNext);
+				System.Diagnostics.Process.Start(System.Environment.CurrentDirectory + Path.DirectorySeparatorChar + "Editor.exe", "\"" + m_FileToLoadNext + "\"");
 			}
 		}
 
@@ -1852,6 +1858,8 @@ namespace Editor
 			}
 
 			if((numSelObj > 0) && (Classes.Length > 0)) this.propertyWindow.ObjectClassName.Text = Classes;
+			// The grid shows the values it read before unless it is told to read them again.
+			this.propertyGrid.Refresh();
 		}
 		
 		/// <summary>
@@ -2085,10 +2093,13 @@ namespace Editor
 
 			foreach(ObjectProxy obj in selection)
 			{
-				stackItem.Add(new ObjectState(obj, fieldName, e.OldValue.ToString()));
-
 				String id		= obj.objectId;
 				String classname= obj.classProxy.GetName();
+				// The value before the edit is read from the engine, which has not been sent the
+				// edit yet: Mono's PropertyGrid passes the new value as e.OldValue.
+				String oldValue	= (id == "") ? UIFramework.GetPropertyDefaultValue(classname, fieldName) : UIFramework.GetObjectPropertyValue(id, fieldName);
+				stackItem.Add(new ObjectState(obj, fieldName, oldValue));
+
 				// An empty id marks a class-tree node. The edit then changes the class default
 				// instead of an object.
 				if(id == "")
@@ -2808,6 +2819,8 @@ namespace Editor
 				if(r == DialogResult.Yes)
 				{
 					saveLayout(sender, e);
+					// SaveTimer does not tick once the form has closed, so the save runs here.
+					if(SaveTimer.Enabled) SaveTimer_Tick(sender, e);
 				}
 			}
 			SaveWindowLayout();
@@ -3344,7 +3357,8 @@ namespace Editor
 					// Recreate the deleted object
 					UIFramework.CreateObject(m_State.classProxy.GetName(), m_State.objectId);
 					UIFramework.SetObjectName(m_State.objectId, m_ObjectName);
-					m_Object								= m_State.Clone();
+					m_Object								= m_State.classProxy.CreateObject();
+					m_Object.objectId						= m_State.objectId;
 					main.objectTable[m_Object.objectId]		= m_Object;
 
 					TreeNode node;

@@ -102,12 +102,20 @@ namespace MWControlSuite
 
 		/// <summary>
 		/// A selection by the user updates SelNodes before the AfterSelect handlers run: a plain
-		/// click selects only that node, a Ctrl+click adds or removes it. Selections made by code
-		/// (TreeViewAction.Unknown) leave SelNodes as it is.
+		/// click selects only that node, a Ctrl+click adds or removes it. A selection made by code
+		/// (TreeViewAction.Unknown), such as the TreeView's own when it gets the focus or loses its
+		/// selected node, leaves SelNodes as it is unless SelNodes is empty.
 		/// </summary>
 		protected override void OnAfterSelect(TreeViewEventArgs e)
 		{
-			if(e.Action != TreeViewAction.Unknown && e.Node != null)
+			if(e.Action == TreeViewAction.Unknown)
+			{
+				if(m_SelNodes.Count == 0 && e.Node != null)
+				{
+					SelectNode(e.Node, false);
+				}
+			}
+			else if(e.Node != null)
 			{
 				bool control = (Control.ModifierKeys & Keys.Control) == Keys.Control;
 				if(control && m_MultiSelect != TreeViewMultiSelect.Off)
