@@ -2579,7 +2579,12 @@ namespace Editor
 		public void MainForm_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
 			if(CheckKeysUp(e))
+			{
+				// Handled keeps a shortcut seen here through KeyPreview from reaching the object
+				// tree's own KeyUp handler, which would act on it a second time.
+				e.Handled = true;
 				return;
+			}
 
 			if(renderView != null)
 			{
