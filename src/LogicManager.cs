@@ -482,9 +482,8 @@ namespace Editor
             }
 
             deleteMe.deleteMe();
-            // The entry is found by m_Name, and FindString matches by prefix, so a name that is a
-            // prefix of another can match the wrong entry. A result of -1 makes RemoveAt throw.
-            this.m_Editor.VisualNames.Items.RemoveAt(this.m_Editor.VisualNames.FindString(deleteMe.m_Name));
+            // The list holds logic instance ids, so the entry is the one equal to m_LogicName.
+            this.m_Editor.VisualNames.Items.Remove(deleteMe.m_LogicName);
             this.m_LogicObjects.Remove(deleteMe);
             RefreshRequested();
         }

@@ -389,6 +389,7 @@ using System.Collections.Generic;
                     System.Convert.ToInt32(UIFramework.GetObjectMetaData(m_LogicManager.m_GroupName + "" + this.m_LogicName, "R")),
                     System.Convert.ToInt32(UIFramework.GetObjectMetaData(m_LogicManager.m_GroupName + "" + this.m_LogicName, "G")),
                     System.Convert.ToInt32(UIFramework.GetObjectMetaData(m_LogicManager.m_GroupName + "" + this.m_LogicName, "B")));
+                m_LogicPanel.BackColor = this.m_ColorStateNormal;
 
                 for (int i = 0; i < this.m_OutputMethods.Count; i++)
                 {

@@ -1,6 +1,7 @@
 // Stand-in for the third-party MWControlSuite multi-select tree control, which is not to be had.
 // It holds only what the editor calls: a TreeView with a set of selected nodes (Ctrl+click adds or
-// removes one) drawn highlighted, and the rubberband settings that the editor assigns.
+// removes one) drawn highlighted, label edits that wait out a double-click, and the rubberband
+// settings that the editor assigns.
 using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
@@ -39,8 +40,18 @@ namespace MWControlSuite
 		private Hashtable m_SelNodes = new Hashtable();
 		private TreeViewMultiSelect m_MultiSelect = TreeViewMultiSelect.Multi;
 
+		private Timer m_EditTimer = new Timer();
+		private TreeNode m_EditNode;
+		private bool m_EditNow = false;
+
 		public MWRubberbandGradientBlend[] RubberbandGradientBlend;
 		public MWRubberbandGradientColorBlend[] RubberbandGradientColorBlend;
+
+		public MWTreeView()
+		{
+			m_EditTimer.Interval = SystemInformation.DoubleClickTime;
+			m_EditTimer.Tick += new System.EventHandler(EditTimer_Tick);
+		}
 
 		/// <summary>
 		/// Selected nodes, keyed by node, each held by an MWTreeNodeWrapper. Removing a node from
@@ -98,6 +109,46 @@ namespace MWControlSuite
 		{
 			m_SelNodes.Remove(node);
 			node.BackColor = Color.Empty;
+		}
+
+		/// <summary>
+		/// A click on the selected node starts the label edit only when no second click or drag
+		/// follows it, so a double-click or a drag does not start renaming the node.
+		/// </summary>
+		protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
+		{
+			if(!m_EditNow)
+			{
+				e.CancelEdit = true;
+				m_EditNode = e.Node;
+				m_EditTimer.Stop();
+				m_EditTimer.Start();
+				return;
+			}
+			base.OnBeforeLabelEdit(e);
+		}
+
+		private void EditTimer_Tick(object sender, System.EventArgs e)
+		{
+			m_EditTimer.Stop();
+			if(m_EditNode != null && m_EditNode.TreeView == this)
+			{
+				m_EditNow = true;
+				m_EditNode.BeginEdit();
+				m_EditNow = false;
+			}
+		}
+
+		protected override void OnDoubleClick(System.EventArgs e)
+		{
+			m_EditTimer.Stop();
+			base.OnDoubleClick(e);
+		}
+
+		protected override void OnItemDrag(ItemDragEventArgs e)
+		{
+			m_EditTimer.Stop();
+			base.OnItemDrag(e);
 		}
 
 		/// <summary>
