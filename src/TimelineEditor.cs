@@ -900,7 +900,12 @@ namespace Editor
                     // A left click on a node clears every key selection on all tracks.
                     CurrentContextNode = treeView1.GetNodeAt(treeView1.PointToClient(System.Windows.Forms.Cursor.Position));
                     if(CurrentContextNode != null)
+                    {
                         ClearAllSelections(null);
+                        // ClearAllSelections also empties the tree's selection, which under Mono is
+                        // what the click would then select; the clicked node is selected again.
+                        treeView1.SelectedNode = CurrentContextNode;
+                    }
                     break;
             }
         }

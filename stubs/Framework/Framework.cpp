@@ -74,6 +74,7 @@ static map<string, map<string, string>> g_MetaData;
 static map<string, vector<string>> g_CustomTypes;
 static map<string, Group> g_Groups;
 static map<string, vector<TimelineObject>> g_Timelines;
+static map<string, float> g_TimelineTimes;
 static map<string, string> g_EditorProperties;
 static string g_WorkingPath;
 static string g_Result;
@@ -326,6 +327,7 @@ static void DropObjectReferences(const string& id)
 {
 	g_Groups.erase(id);
 	g_Timelines.erase(id);
+	g_TimelineTimes.erase(id);
 	for(map<string, Group>::iterator it = g_Groups.begin(); it != g_Groups.end(); ++it)
 	{
 		vector<pair<string, string>> instances = it->second.instances;
@@ -369,6 +371,7 @@ static void ResetScene()
 	g_CustomTypes.clear();
 	g_Groups.clear();
 	g_Timelines.clear();
+	g_TimelineTimes.clear();
 	InitClasses();
 }
 
@@ -455,6 +458,7 @@ static string TrackValue(const Track& track, float time, const string& type)
 
 static void ApplyTimeline(const string& timeline, float time)
 {
+	g_TimelineTimes[timeline] = time;
 	vector<TimelineObject>& entries = g_Timelines[timeline];
 	for(size_t i = 0; i < entries.size(); i++)
 	{
@@ -1382,6 +1386,7 @@ int SetTimelinePropertyInterpolationType(const char* timelineId, const char* obj
 	Track* track = FindTrack(timelineId, objectId, propertyId);
 	if(!track) return 0;
 	track->interpolation = S(type);
+	if(g_TimelineTimes.count(S(timelineId))) ApplyTimeline(S(timelineId), g_TimelineTimes[S(timelineId)]);
 	return 1;
 }
 
