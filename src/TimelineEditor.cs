@@ -1025,6 +1025,9 @@ namespace Editor
                 control.MouseDown += new MouseEventHandler(control_MouseDown);
                 control.MouseUp += new MouseEventHandler(control_MouseUp);
                 control.MouseMove += new MouseEventHandler(control_MouseMove);
+                // Under Mono a click gives the track control the focus, so the tree's Delete key
+                // handling is wired to it too.
+                control.KeyUp += new KeyEventHandler(editor.keyUp);
 
             }
 
