@@ -63,7 +63,7 @@ namespace Editor.Tests
 			UIFramework.SetWorkingPathForce("");
 			MainForm main = new MainForm();
 			main.Show();
-			WaitFor(() => main.Ready && Get<Timer>(main, "updateTimer").Enabled);
+			WaitFor(() => main.Ready && Get<Timer>(main, "updateTimer") != null && Get<Timer>(main, "updateTimer").Enabled);
 			return main;
 		}
 
@@ -77,6 +77,29 @@ namespace Editor.Tests
 			}
 			main.Close();
 			foreach(Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
+		}
+
+		/// <summary>
+		/// Runs the action, closing any modal form that it opens, and returns the closed form's
+		/// caption.
+		/// </summary>
+		public static string Dismissing(Action action)
+		{
+			string caption = null;
+			Timer timer = new Timer();
+			timer.Interval = 100;
+			timer.Tick += (s, e) =>
+			{
+				foreach(Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+				{
+					caption = f.Text;
+					f.Close();
+				}
+			};
+			timer.Start();
+			try { action(); }
+			finally { timer.Dispose(); }
+			return caption;
 		}
 
 		public static void Pump(int milliseconds)
