@@ -3242,7 +3242,10 @@ namespace Editor
 
 		private void menuItem36_Click_1(object sender, System.EventArgs e)
 		{
-			System.Diagnostics.Process.Start("http://www.editorhelp.example/editor/index.html");
+			String help = "http://www.editorhelp.example/editor/index.html";
+			// Mono's shell execute no longer opens addresses, so there the desktop's xdg-open is given it.
+			if(Environment.OSVersion.Platform == PlatformID.Unix) System.Diagnostics.Process.Start("xdg-open", help);
+			else System.Diagnostics.Process.Start(help);
 		}
 
 		private void menuItem41_Click(object sender, System.EventArgs e)

@@ -42,7 +42,7 @@ namespace MWControlSuite
 
 		private Timer m_EditTimer = new Timer();
 		private TreeNode m_EditNode;
-		private bool m_EditNow = false;
+		private bool m_Clicking = false;
 
 		public MWRubberbandGradientBlend[] RubberbandGradientBlend;
 		public MWRubberbandGradientColorBlend[] RubberbandGradientColorBlend;
@@ -117,7 +117,7 @@ namespace MWControlSuite
 		/// </summary>
 		protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
 		{
-			if(!m_EditNow)
+			if(m_Clicking)
 			{
 				e.CancelEdit = true;
 				m_EditNode = e.Node;
@@ -133,10 +133,16 @@ namespace MWControlSuite
 			m_EditTimer.Stop();
 			if(m_EditNode != null && m_EditNode.TreeView == this)
 			{
-				m_EditNow = true;
 				m_EditNode.BeginEdit();
-				m_EditNow = false;
 			}
+		}
+
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			m_EditTimer.Stop();
+			m_Clicking = true;
+			base.OnMouseDown(e);
+			m_Clicking = false;
 		}
 
 		protected override void OnDoubleClick(System.EventArgs e)

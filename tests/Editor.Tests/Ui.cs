@@ -75,7 +75,7 @@ namespace Editor.Tests
 				Timer t = Get<Timer>(main, timer);
 				if(t != null) t.Stop();
 			}
-			main.Close();
+			if(!main.IsDisposed) main.Close();
 			foreach(Form f in Application.OpenForms.Cast<Form>().ToArray()) f.Dispose();
 		}
 
