@@ -1184,9 +1184,7 @@ namespace Editor
 
             private void AddInterpKey(object sender, System.EventArgs e)
             {
-                // The time is taken from the vertical press position mouseDownY, put through
-                // xToTime.
-                AddKey(xToTime(mouseDownY), obj.GetProperty(property), true);
+                AddKey(xToTime(mouseDownX), obj.GetProperty(property), true);
             }
             private void AddCVKeyAllProps(object sender, System.EventArgs e)
             {

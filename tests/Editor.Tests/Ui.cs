@@ -60,6 +60,7 @@ namespace Editor.Tests
 		public static MainForm Start()
 		{
 			UIFramework.Reset();
+			UIFramework.Update();
 			UIFramework.SetWorkingPathForce("");
 			MainForm main = new MainForm();
 			main.Show();
