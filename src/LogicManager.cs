@@ -37,7 +37,6 @@ namespace Editor
             m_ColorDialog = colorDialog;
             m_LogicObjects = new ArrayList();
             m_Extents = background.Size;
-            m_CurrentScale = 0f;
             m_LogicObjectContextMenu = new ContextMenu();
             m_DragPanel = new LogicDragLine(this, background);
         }
