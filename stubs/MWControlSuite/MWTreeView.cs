@@ -85,8 +85,8 @@ namespace MWControlSuite
 		}
 
 		/// <summary>
-		/// Adds the node to the selection; with MultiSelect Off it replaces the selection. When
-		/// makeCurrent is true the node also becomes the TreeView's SelectedNode.
+		/// Adds the node to the selection; with MultiSelect Off it replaces the selection. The editor
+		/// passes false for makeCurrent, and only that form is kept: SelectedNode does not change.
 		/// </summary>
 		public void SelectNode(TreeNode node, bool makeCurrent)
 		{
@@ -98,10 +98,6 @@ namespace MWControlSuite
 			{
 				m_SelNodes.Add(node, new MWTreeNodeWrapper(node));
 				node.BackColor = Color.LightSteelBlue;
-			}
-			if(makeCurrent)
-			{
-				SelectedNode = node;
 			}
 		}
 
