@@ -638,7 +638,7 @@ namespace Editor
             // menuItem20
             // 
             this.menuItem20.Index = 4;
-            this.menuItem20.Text = "1280x1024";
+            this.menuItem20.Text = "1280x960";
             this.menuItem20.Click += new System.EventHandler(this.menuItem20_Click);
             // 
             // menuItem21
@@ -1126,10 +1126,7 @@ namespace Editor
             else
             {
                 AttachObjectsWindow(false);
-                objectsWindow.Top = editorOptions.m_ObjectsWindowTop;
-                objectsWindow.Left = editorOptions.m_ObjectsWindowLeft;
-                objectsWindow.Width = editorOptions.m_ObjectsWindowWidth;
-                objectsWindow.Height = editorOptions.m_ObjectsWindowHeight;
+                objectsWindow.Bounds = new Rectangle(editorOptions.m_ObjectsWindowLeft, editorOptions.m_ObjectsWindowTop, editorOptions.m_ObjectsWindowWidth, editorOptions.m_ObjectsWindowHeight);
             }
 
             if (editorOptions.m_AttachPropertiesWindow == true)
@@ -1139,10 +1136,7 @@ namespace Editor
             else
             {
                 AttachPropertiesWindow(false);
-                propertyWindow.Top = editorOptions.m_PropertiesWindowTop;
-                propertyWindow.Left = editorOptions.m_PropertiesWindowLeft;
-                propertyWindow.Width = editorOptions.m_PropertiesWindowWidth;
-                propertyWindow.Height = editorOptions.m_PropertiesWindowHeight;
+                propertyWindow.Bounds = new Rectangle(editorOptions.m_PropertiesWindowLeft, editorOptions.m_PropertiesWindowTop, editorOptions.m_PropertiesWindowWidth, editorOptions.m_PropertiesWindowHeight);
 
                 this.propertyGrid.Left = 0;
             }
@@ -3313,6 +3307,18 @@ namespace Editor
 			{
 				m_Object				= Obj;
 				m_State					= m_Object.Clone();
+				// A proxy holds values only once its node was selected or created here, so the
+				// values to restore are read from the engine.
+				String[] classProperties	= UIFramework.GetClassPropertyNames(m_State.classProxy.GetName());
+				if(classProperties != null)
+				{
+					foreach(String name in classProperties)
+					{
+						if(name == null || name.Length < 1) continue;
+
+						m_State.SetProperty(name, UIFramework.GetObjectPropertyValue(m_State.objectId, name));
+					}
+				}
 				m_ObjectName			= ObjectNode.Text;
 				if(ObjectNode.Parent != null)
 				{
@@ -3415,8 +3421,15 @@ namespace Editor
 					if(field.GetValue(m_Object) != field.GetValue(m_State))
 					{
 						// The engine property name is the field name without its first two
-						// characters.
-						UIFramework.SetObjectPropertyValue(m_Object.objectId, field.Name.Substring(2), field.GetValue(m_State).ToString());
+						// characters. An empty id marks a class node, whose state is the class default.
+						if(m_Object.objectId == "")
+						{
+							UIFramework.SetPropertyDefaultValue(m_Object.classProxy.GetName(), field.Name.Substring(2), field.GetValue(m_State).ToString());
+						}
+						else
+						{
+							UIFramework.SetObjectPropertyValue(m_Object.objectId, field.Name.Substring(2), field.GetValue(m_State).ToString());
+						}
 					}
 				}
 				m_Object.CopyState(m_State);

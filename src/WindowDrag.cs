@@ -78,8 +78,7 @@ namespace Editor
       // 
       // WorkSpace_BGGround
       // 
-      this.WorkSpace_BGGround.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom) 
-            | System.Windows.Forms.AnchorStyles.Left) 
+      this.WorkSpace_BGGround.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
       this.WorkSpace_BGGround.BackColor = System.Drawing.SystemColors.ActiveBorder;
       this.WorkSpace_BGGround.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
@@ -398,10 +397,7 @@ namespace Editor
     //load the window layout from the editor options
     public void LoadWindowLayout(EditorOptions editor)
     {
-      Left    = editor.m_DragWindowLeft;
-      Top     = editor.m_DragWindowTop;
-      Width  = editor.m_DragWindowWidth;
-      Height = editor.m_DragWindowHeight;         
+      Bounds = new Rectangle(editor.m_DragWindowLeft, editor.m_DragWindowTop, editor.m_DragWindowWidth, editor.m_DragWindowHeight);
     }
     //save the display layout for later
     public void SaveWindowLayout(EditorOptions editor)

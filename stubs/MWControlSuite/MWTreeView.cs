@@ -133,12 +133,23 @@ namespace MWControlSuite
 			}
 		}
 
+		/// <summary>
+		/// The TreeView raises no AfterSelect for a click on its SelectedNode, which a selection made
+		/// by code can leave outside SelNodes. Such a click selects the node here instead of renaming
+		/// it; a click on the node that is the whole selection still renames it.
+		/// </summary>
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			m_EditTimer.Stop();
 			m_Clicking = true;
 			base.OnMouseDown(e);
 			m_Clicking = false;
+			TreeNode node = GetNodeAt(e.X, e.Y);
+			if(e.Button == MouseButtons.Left && node != null && node == SelectedNode && !(m_SelNodes.Count == 1 && m_SelNodes.Contains(node)))
+			{
+				m_EditTimer.Stop();
+				OnAfterSelect(new TreeViewEventArgs(node, TreeViewAction.ByMouse));
+			}
 		}
 
 		protected override void OnDoubleClick(System.EventArgs e)

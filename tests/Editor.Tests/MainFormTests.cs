@@ -106,6 +106,47 @@ namespace Editor.Tests
 			});
 		}
 
+		/// <summary>
+		/// A left click on the node as the mouse gives it to the tree.
+		/// </summary>
+		private static void MouseClick(MWControlSuite.MWTreeView tree, TreeNode node)
+		{
+			Rectangle b = node.Bounds;
+			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, b.X + 2, b.Y + b.Height / 2, 0);
+			Ui.Call(tree, "OnMouseDown", e);
+			Ui.Call(tree, "OnMouseUp", e);
+		}
+
+		[Fact]
+		public void TreeClickAfterARenderViewSelectionSelectsThatNode()
+		{
+			Ui.Run(main =>
+			{
+				TreeNode a = Create(main, "Sprite"), b = Create(main, "Sprite");
+				UIFramework.SetObjectPropertyValue(Id(b), "X", "200");
+				Ui.WaitFor(() => !a.Bounds.IsEmpty, 2000);
+				MouseClick(main.ObjectTree, a);
+				Assert.Equal(new[] { Id(a) }, UIFramework.GetSelectedObjects());
+
+				RenderView view = Ui.Get<RenderView>(main, "renderView");
+				Ui.Call(view, "RenderViewMouseEventDown", view, new MouseEventArgs(MouseButtons.Left, 1, 210, 20, 0));
+				Ui.Call(view, "RenderViewMouseEventUp", view, new MouseEventArgs(MouseButtons.Left, 1, 210, 20, 0));
+				Ui.WaitFor(() => main.ObjectTree.SelNodes.Contains(b));
+
+				MouseClick(main.ObjectTree, a);
+				Assert.Equal(new object[] { a }, main.ObjectTree.SelNodes.Keys.Cast<object>());
+				Assert.Same(a.Tag, Ui.Get<PropertyGrid>(main, "propertyGrid").SelectedObjects.Single());
+				Assert.Equal(new[] { Id(a) }, UIFramework.GetSelectedObjects());
+				Ui.Pump(SystemInformation.DoubleClickTime + 200);
+				Assert.False(a.IsEditing);
+
+				// A slow second click on the node that is the whole selection renames it.
+				MouseClick(main.ObjectTree, a);
+				Ui.WaitFor(() => a.IsEditing, 2000);
+				a.EndEdit(true);
+			});
+		}
+
 		[Fact]
 		public void SaveThenLoadKeepsTheScene()
 		{
@@ -300,6 +341,14 @@ namespace Editor.Tests
 				Assert.Equal("0", ((ObjectProxy)sprite.Tag).GetProperty("X"));
 				Assert.True(main.CheckKeysUp(new KeyEventArgs(Keys.Control | Keys.Y)));
 				Assert.Equal("50", UIFramework.GetObjectPropertyValue(Id(sprite), "X"));
+
+				// A class default is undone and redone in the engine.
+				Click(main.ClassTree, StartTests.ClassNode(main, "Text"));
+				Edit(main, "Width", 90);
+				main.CheckKeysUp(new KeyEventArgs(Keys.Control | Keys.Z));
+				Assert.Equal("64", UIFramework.GetPropertyDefaultValue("Text", "Width"));
+				main.CheckKeysUp(new KeyEventArgs(Keys.Control | Keys.Y));
+				Assert.Equal("90", UIFramework.GetPropertyDefaultValue("Text", "Width"));
 			});
 		}
 
@@ -329,6 +378,32 @@ namespace Editor.Tests
 				Assert.Equal("30", UIFramework.GetObjectPropertyValue(parentId, "X"));
 				Assert.Equal("Hello", UIFramework.GetObjectPropertyValue(childId, "Text"));
 				Assert.Equal("Text1", main.ObjectTree.Nodes[0].Nodes[0].Text);
+			});
+		}
+
+		[Fact]
+		public void UndoOfADeleteGivesLoadedChildrenTheirValues()
+		{
+			string file = Path.Combine(Ui.TempDir, "children.txt");
+			Ui.Run(main =>
+			{
+				TreeNode child = Create(main, "Text", Create(main, "Sprite"));
+				string childId = Id(child);
+				UIFramework.SetObjectPropertyValue(childId, "X", "11");
+				UIFramework.SetObjectPropertyValue(childId, "Width", "22");
+				UIFramework.SetObjectPropertyValue(childId, "Text", "child");
+				Assert.True(UIFramework.SaveToFile(file, false));
+				Ui.Call(main, "ResetAll");
+				Ui.Call(main, "LoadLevel", file);
+
+				Click(main.ObjectTree, main.ObjectTree.Nodes[0]);
+				main.CheckKeysUp(new KeyEventArgs(Keys.Delete));
+				main.CheckKeysUp(new KeyEventArgs(Keys.Control | Keys.Z));
+
+				Assert.Equal("11", UIFramework.GetObjectPropertyValue(childId, "X"));
+				Assert.Equal("22", UIFramework.GetObjectPropertyValue(childId, "Width"));
+				Assert.Equal("True", UIFramework.GetObjectPropertyValue(childId, "Visible"));
+				Assert.Equal("child", UIFramework.GetObjectPropertyValue(childId, "Text"));
 			});
 		}
 
@@ -398,11 +473,18 @@ namespace Editor.Tests
 				Menu(main, "menuItem38");
 				Assert.Same(objects, objects.ObjectsWindowPanel.Parent);
 				Assert.True(objects.Visible);
+
+				// The detached windows get their stored bounds back whole, here from Rearrange.
+				PropertyGridWindow properties = Ui.Get<PropertyGridWindow>(main, "propertyWindow");
+				objects.Bounds = new Rectangle(700, 300, 250, 500);
+				properties.Bounds = new Rectangle(1200, 300, 220, 600);
+				Menu(main, "menuItem41");
+				Assert.Equal(new Rectangle(50, 50, 250, 500), objects.Bounds);
+				Assert.Equal(new Rectangle(150, 150, 220, 600), properties.Bounds);
+				Assert.Equal(200, Ui.Get<WindowDrag>(main, "dragView").Left);
+
 				Menu(main, "menuItem37");
 				Assert.Same(Ui.Get<Panel>(main, "ObjectsPanel"), objects.ObjectsWindowPanel.Parent);
-
-				Menu(main, "menuItem41");
-				Assert.Equal(200, Ui.Get<WindowDrag>(main, "dragView").Left);
 			});
 		}
 

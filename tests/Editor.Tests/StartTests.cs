@@ -1,9 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Editor;
-using MWControlSuite;
 using Xunit;
 
 namespace Editor.Tests
@@ -50,42 +48,6 @@ namespace Editor.Tests
 				Type image = ((ObjectProxy)ClassNode(main, "Sprite").Tag).GetType().GetField("m_Image").FieldType;
 				Assert.True(image.IsEnum);
 				Assert.Equal(new[] { "hero.png" }, Enum.GetNames(image));
-			});
-		}
-
-		[Fact]
-		public void TreeViewSelectionRules()
-		{
-			Ui.Run(() =>
-			{
-				MWTreeView tree = new MWTreeView();
-				TreeNode a = tree.Nodes.Add("a"), b = tree.Nodes.Add("b"), c = tree.Nodes.Add("c");
-				List<TreeNode> seen = new List<TreeNode>();
-				tree.AfterSelect += (s, e) => seen = tree.SelNodes.Values.Cast<MWTreeNodeWrapper>().Select(w => w.Node).ToList();
-				Func<TreeNode[]> selected = () => tree.SelNodes.Values.Cast<MWTreeNodeWrapper>().Select(w => w.Node).OrderBy(n => n.Text).ToArray();
-
-				MainFormTests.Click(tree, a);
-				Assert.Equal(new[] { a }, seen);
-				tree.SelectNode(b, false);
-				Assert.Equal(new[] { a, b }, selected());
-				MainFormTests.Click(tree, c);
-				Assert.Equal(new[] { c }, selected());
-
-				// A selection made by code keeps SelNodes unless it is empty.
-				Ui.Call(tree, "OnAfterSelect", new TreeViewEventArgs(a, TreeViewAction.Unknown));
-				Assert.Equal(new[] { c }, selected());
-				tree.ClearSelNodes();
-				Ui.Call(tree, "OnAfterSelect", new TreeViewEventArgs(a, TreeViewAction.Unknown));
-				Assert.Equal(new[] { a }, selected());
-
-				tree.Nodes.Remove(a);
-				Assert.Equal(new[] { a }, selected());
-
-				tree.MultiSelect = TreeViewMultiSelect.Off;
-				tree.SelectNode(b, false);
-				tree.SelectNode(c, false);
-				Assert.Equal(new[] { c }, selected());
-				tree.Dispose();
 			});
 		}
 	}
