@@ -493,9 +493,9 @@ namespace Editor
 
 			foreach(TreeNode item in files)
 			{
-				// Refuses a drop of the node whose text matches this window's Name, so a group
-				// cannot be dropped into itself.
-				if(item.Text == this.Name)
+				// Refuses a drop of the node whose text is the name of this window's group, whose
+				// id is this window's Name, so a group cannot be dropped into itself.
+				if(item.Text == UIFramework.GetObjectName(this.Name))
 				{
 					e.Effect = DragDropEffects.None;
 					return;

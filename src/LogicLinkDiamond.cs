@@ -62,11 +62,11 @@ namespace Editor
                 if (b > 255) b = 255;
                 m_ClickPanel.BackColor = Color.FromArgb((int)((Int16)r), (int)((Int16)g), (int)((Int16)b));
 
-                m_ClickPanel.BorderStyle = BorderStyle.Fixed3D;
+                m_OutputObj.m_ParentObject.m_LogicManager.SetBorderStyle(m_ClickPanel, BorderStyle.Fixed3D);
             }
             else
             {
-                m_ClickPanel.BorderStyle = BorderStyle.FixedSingle;
+                m_OutputObj.m_ParentObject.m_LogicManager.SetBorderStyle(m_ClickPanel, BorderStyle.FixedSingle);
                 m_ClickPanel.BackColor = m_OutputObj.m_MethodPanel.BackColor;
             }
 

@@ -22,6 +22,10 @@ namespace Editor
         private Size m_Extents;
         public LogicEditor m_Editor;
         public float m_CurrentScale;
+        /// <summary>
+        /// The scale last given to Scale, as the slider gives it, before the 0.95 factor.
+        /// </summary>
+        private float m_RequestedScale;
         public ColorDialog m_ColorDialog;
 
         public LogicDragLine m_DragPanel;
@@ -129,7 +133,7 @@ namespace Editor
                 ((LogicObject)m_LogicObjects[i]).SaveData();
             }
 
-            UIFramework.SetObjectMetaData(this.m_GroupName, "scale", "" + this.m_CurrentScale);
+            UIFramework.SetObjectMetaData(this.m_GroupName, "scale", "" + this.m_RequestedScale);
             UIFramework.SetObjectMetaData(this.m_GroupName, "X", "" + this.m_Editor.Left);
             UIFramework.SetObjectMetaData(this.m_GroupName, "Y", "" + this.m_Editor.Top);
             UIFramework.SetObjectMetaData(this.m_GroupName, "WIDTH", "" + this.m_Editor.Width);
@@ -210,6 +214,7 @@ namespace Editor
 
         public void Scale(float scaleTo)
         {
+            m_RequestedScale = scaleTo;
             // The value is the shrink fraction, with 0 meaning full size. After the 0.95 factor it
             // is clamped to the range 0 to 0.95, so a box never shrinks below 5% of its size. An
             // input of 0.5 gives 0.475.
@@ -222,8 +227,6 @@ namespace Editor
             {
                 scaleTo = 0f;
             }
-            // RefreshHard passes m_CurrentScale back in here, so every hard refresh multiplies the
-            // stored scale by 0.95 again.
             m_CurrentScale = (float)scaleTo;
 
             for (int i = 0; i < m_LogicObjects.Count; i++)
@@ -259,7 +262,7 @@ namespace Editor
 
             this.m_Editor.ResumeLayout();
             // Layout resumes before the objects are rescaled to the current scale.
-            Scale(m_CurrentScale);
+            Scale(m_RequestedScale);
             refreshing = false;
         }
 
@@ -320,12 +323,22 @@ namespace Editor
                 blue = blue > 255 ? 255 : blue;
                           
                 m_HighlightedObject.m_LogicPanel.BackColor = Color.FromArgb((Int16)red,(Int16)green,(Int16)blue);
-                m_HighlightedObject.m_LogicPanel.BorderStyle = BorderStyle.Fixed3D;	
+                SetBorderStyle(m_HighlightedObject.m_LogicPanel, BorderStyle.Fixed3D);
             }
             else
             {
                 m_Editor.SetSelected("");
             }
+        }
+
+        /// <summary>
+        /// Under Mono a new border style recreates the panel's window, which loses the release of
+        /// a click on it that is already queued. The style changes once the queued events are
+        /// handled.
+        /// </summary>
+        public void SetBorderStyle(Panel panel, BorderStyle style)
+        {
+            m_Background.BeginInvoke(new MethodInvoker(delegate { panel.BorderStyle = style; }));
         }
 
         public void SetLinkHighlighted(LogicLinkDiamond obj)
@@ -350,7 +363,7 @@ namespace Editor
             if (m_HighlightedObject != null)
             {
                 m_HighlightedObject.m_LogicPanel.BackColor = m_HighlightedObject.m_ColorStateNormal;
-                m_HighlightedObject.m_LogicPanel.BorderStyle = BorderStyle.FixedSingle;
+                SetBorderStyle(m_HighlightedObject.m_LogicPanel, BorderStyle.FixedSingle);
             }
             m_HighlightedObject = null;
         }

@@ -1331,6 +1331,12 @@ namespace Editor
 			editorOptions.m_GridVisual				= this.ToolShowScreenBox.Checked;
 
 			editorOptions.Save();
+
+			// Open logic editors keep their layout in the engine's metadata, saved with the scene.
+			for(int t = 0; t < m_LogicWindows.Count; t++)
+			{
+				((LogicEditor)m_LogicWindows[t]).SaveWindowState();
+			}
 		}
 
 
@@ -1606,10 +1612,6 @@ namespace Editor
 		{
 			m_Locked = true;
 			SaveWindowLayout();
-			for(int t = 0; t < m_LogicWindows.Count; t++)
-			{
-				((LogicEditor)m_LogicWindows[t]).SaveWindowState();
-			}
 
 			SaveFileDialog saveFileDialog1 = new SaveFileDialog();
 

@@ -92,6 +92,16 @@ namespace Editor.Tests
 				Assert.Equal(UIFramework.GetLogicObjectInstanceIds(Id(s.Group)).OrderBy(i => i), s.Editor.VisualNames.Items.Cast<string>());
 				Assert.Equal(Id(s.Text), UIFramework.GetObjectIdByLogicInstanceId(Id(s.Group), s.TextBox.m_LogicName));
 
+				// The group's own node may not be dropped into it.
+				Func<TreeNode, DragDropEffects> dragOver = node =>
+				{
+					DragEventArgs e = new DragEventArgs(new DataObject(new ArrayList { node }), 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy);
+					Ui.Call(s.Editor, "LogicBackground_DragOver", s.Manager.m_Background, e);
+					return e.Effect;
+				};
+				Assert.Equal(DragDropEffects.None, dragOver(s.Group));
+				Assert.Equal(DragDropEffects.All, dragOver(s.Sprite));
+
 				LogicObjectLinker clicked = s.SpriteBox.GetLogicLinker("Clicked");
 				Link(clicked, s.TextBox.GetLogicLinker("SetText"));
 				Assert.Equal(new[] { s.TextBox.m_LogicName + ".SetText" }, s.Links(s.SpriteBox, "Clicked"));
@@ -177,6 +187,9 @@ namespace Editor.Tests
 				s.SpriteBox.m_ColorStateNormal = Color.FromArgb(250, 160, 20);
 				ToggleInput(s.Manager, s.TextBox, "Hide");
 				s.Editor.SetScale(0.5f);
+				int width = s.SpriteBox.m_LogicPanel.Width;
+				Ui.Call(s.Editor, "LogicEditor_KeyUp", s.Editor, new KeyEventArgs(Keys.F5));
+				Assert.Equal(width, s.SpriteBox.m_LogicPanel.Width);
 				s.Editor.Bounds = new Rectangle(30, 40, 700, 500);
 				s.Editor.Close();
 
@@ -192,8 +205,32 @@ namespace Editor.Tests
 				Assert.Equal(Color.FromArgb(250, 160, 20).ToArgb(), sprite.m_LogicPanel.BackColor.ToArgb());
 				Assert.False(text.GetLogicLinker("Hide").m_Visible);
 				Assert.Same(text.GetLogicLinker("SetText"), sprite.GetLogicLinker("Clicked").m_LinkingTo.Cast<object>().Single());
-				Assert.Equal(47, Ui.Get<TrackBar>(s.Editor, "LogicEditorScroll").Value);
+				Assert.Equal(50, Ui.Get<TrackBar>(s.Editor, "LogicEditorScroll").Value);
+				Assert.Equal(width, sprite.m_LogicPanel.Width);
 				Assert.Equal(new Rectangle(30, 40, 700, 500), s.Editor.Bounds);
+			});
+		}
+
+		[Fact]
+		public void FileSaveKeepsTheLayoutOfAnOpenEditor()
+		{
+			string file = Path.Combine(Ui.TempDir, "logic-save.txt");
+			File.Delete(file);
+			Ui.Run(main =>
+			{
+				Scene s = new Scene(main);
+				s.SpriteBox.m_OriginalPosition = new Point(200, 90);
+				Ui.Set(main, "m_SaveFile", file);
+				Ui.Get<MenuItem>(main, "menuItem42").PerformClick();
+				Ui.WaitFor(() => File.Exists(file) && !Ui.Get<Timer>(main, "WaitTimer").Enabled);
+
+				Ui.Call(main, "ResetAll");
+				Ui.Set(main, "m_SaveFile", "");
+				Ui.Call(main, "LoadLevel", file);
+				string group = Id(main.ObjectTree.Nodes[0]);
+				Assert.Equal("1", UIFramework.GetObjectMetaData(group, "SAVED"));
+				Assert.Equal("200", UIFramework.GetObjectMetaData(group + s.SpriteBox.m_LogicName, "X"));
+				Assert.Equal("90", UIFramework.GetObjectMetaData(group + s.SpriteBox.m_LogicName, "Y"));
 			});
 		}
 	}
