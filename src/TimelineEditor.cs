@@ -89,9 +89,11 @@ namespace Editor
 
         private void DeleteSelectedObjects()
         {            
+            // The selection is read once: under Mono, removing the selected node selects the next.
+            TreeNode selected = treeView1.SelectedNode;
             foreach (TreeNode classnode in treeView1.Nodes)
             {
-                if (classnode.IsSelected)
+                if (classnode == selected)
                 {
                     // CurrentContextNode is set because DeleteObject and DeleteObjectProperty act
                     // on that node instead of on their arguments.
@@ -104,7 +106,7 @@ namespace Editor
                 {
                     TimelinePropertyEntry entry = (TimelinePropertyEntry)prop.Tag;
 
-                    if (prop.IsSelected)
+                    if (prop == selected)
                     {
                         CurrentContextNode = prop;
                         DeleteObjectProperty(null, null);
@@ -133,10 +135,10 @@ namespace Editor
             string[] OrderPositions = new string[OrderedObjects.Length];
 
             for (int i = 0; i < OrderedObjects.Length; i++)
-                OrderPositions[i] = UIFramework.GetObjectMetaData("tl_" + Object.objectId, "pos_" + OrderedObjects[i]);
+                OrderPositions[i] = UIFramework.GetObjectMetaData("tl_" + Object.objectId, "pos_" + OrderedObjects[i]).PadLeft(10, '0');
 
-            // Sorts the object ids by their saved position strings, which SaveMetaData writes as
-            // decimal indices. This is a string sort, so "10" sorts before "2".
+            // Sorts the object ids by their saved positions, which SaveMetaData writes as decimal
+            // indices. Padded with zeros, they sort as numbers: "2" before "10".
             Array.Sort(OrderPositions, OrderedObjects);
 
             foreach(string oid in OrderedObjects)
@@ -526,10 +528,12 @@ namespace Editor
                 break;
             case "AddEventTrack":
                 // The event track belongs to this timeline's own object, and adding that object is
-                // refused when it is already listed. In that case node is null and
-                // AddObjectProperty also returns null.
+                // refused when it is already listed. In that case node is null, AddObjectProperty
+                // also returns null, and the click changes nothing.
                 TreeNode node = AddObject(Object, true);
                 TimelinePropertyEntry track = AddObjectProperty(node, "Event", true);
+                if (track == null)
+                    break;
                 track.AddKey(0, "TimelineStarted", true);
                 track.AddKey(1, "TimelineEnded", true);
 
@@ -804,7 +808,9 @@ namespace Editor
                     if (e.OldValue != null)
                     {
                         
-                        float oldVal = (float)e.OldValue;
+                        // Mono's PropertyGrid passes the new value as e.OldValue, so the old time is
+                        // the one the track still files the key under.
+                        float oldVal = keyframe.Property.GetFiledTime(keyframe);
                         // A time change that would clash with another key is reverted on the key
                         // by SetKeyTime, and then the framework is not told.
                         if (keyframe.Property.SetKeyTime(keyframe, oldVal, newVal))
@@ -845,11 +851,10 @@ namespace Editor
             {
             if (e.KeyChar != 13)
                     return;
-                // This sends the typed time to the framework after dividing it by MaxTime, while
-                // the slider handler sends seconds. The slider position is worked out from that
-                // fraction.
+                // The typed time goes to the framework in seconds, as the slider handler sends it.
+                // The slider position is worked out from its fraction of MaxTime.
                 float Value = (float)double.Parse(textBox2.Text) / MaxTime;
-                UIFramework.SetTimelineTime(Object.objectId, Value);
+                UIFramework.SetTimelineTime(Object.objectId, Value * MaxTime);
 
                 trackBar1.Value = (int)(Value * (trackBar1.Maximum - trackBar1.Minimum) + trackBar1.Minimum);
 
@@ -1043,11 +1048,10 @@ namespace Editor
                 
                 for(i = 0; i < oldKeys.Length; i++)
                 {
-                    KeyFrame key = oldKeys[i];
+                    // Keys are moved from the last when scaling up and from the first otherwise,
+                    // so no key lands on a time still held by a key that has not moved yet.
+                    KeyFrame key = oldKeys[Scale > 1 ? oldKeys.Length - 1 - i : i];
                     float oldTime = key.Time;
-                    // Keys are moved in ascending time order. When scaling up, a key can land on a
-                    // time still held by a later key. SetKeyTime then refuses the move and that
-                    // key stays where it was.
                     if (SetKeyTime(key, oldTime, oldTime * Scale))
                         UIFramework.SetTimelineKeyTime(editor.Object.objectId, obj.objectId, property, oldTime, key.Time);
                 }
@@ -1065,6 +1069,11 @@ namespace Editor
                         slast = key.Time;
                 }
                 return slast;
+            }
+
+            public float GetFiledTime(KeyFrame key)
+            {
+                return (float)keys.GetKey(keys.IndexOfValue(key));
             }
 
             public bool SetKeyTime(KeyFrame key, float OldTime, float NewTime)
@@ -1231,7 +1240,7 @@ namespace Editor
                     keys.Remove(key.Time);
                 }
                 
-                control.Invalidate();
+                ClearSelection();
 
             }
             #endregion

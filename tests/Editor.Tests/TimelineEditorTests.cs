@@ -179,6 +179,7 @@ namespace Editor.Tests
 				Assert.Equal("42", UIFramework.GetObjectPropertyValue(Id(s.A), "X"));
 				Ui.Call(x, "DeleteSelectedKeys", null, EventArgs.Empty);
 				Assert.Equal(new[] { added, moved }, s.EngineTimes(s.A, "X"));
+				Assert.Empty(SelectedKeys(x));
 
 				Mouse(x, "control_MouseDown", MouseButtons.Left, added);
 				Ui.Call(s.Editor, "keyUp", s.Editor.treeView1, new KeyEventArgs(System.Windows.Forms.Keys.Delete));
@@ -197,20 +198,24 @@ namespace Editor.Tests
 				object x = s.AddTrack(s.A, "X");
 				PropertyGrid grid = Ui.Get<PropertyGrid>(s.Editor, "propertyGrid1");
 
+				// The grid sets the key, then raises the event with the new value as e.OldValue, as
+				// Mono's does.
 				object key = Key(x, 1);
 				grid.SelectedObject = key;
 				SetProperty(key, "Value", "200");
-				Ui.Call(s.Editor, "propertyGrid1_PropertyValueChanged", grid, Changed("Value", "200", "0"));
+				Ui.Call(s.Editor, "propertyGrid1_PropertyValueChanged", grid, Changed("Value", "200", "200"));
 				SetProperty(key, "Time", 0.4f);
-				Ui.Call(s.Editor, "propertyGrid1_PropertyValueChanged", grid, Changed("Time", 0.4f, 1f));
+				Ui.Call(s.Editor, "propertyGrid1_PropertyValueChanged", grid, Changed("Time", 0.4f, 0.4f));
 				Assert.Equal(new[] { 0, 0.4f }, s.EngineTimes(s.A, "X"));
+				Assert.Equal(new[] { 0, 0.4f }, Times(x));
 				Assert.Equal(new[] { "0", "200" }, s.EngineValues(s.A, "X"));
 
 				// A time that another key has is refused and the key keeps its own.
 				SetProperty(key, "Time", 0f);
-				Ui.Call(s.Editor, "propertyGrid1_PropertyValueChanged", grid, Changed("Time", 0f, 0.4f));
+				Ui.Call(s.Editor, "propertyGrid1_PropertyValueChanged", grid, Changed("Time", 0f, 0f));
 				Assert.Equal(0.4f, (float)key.GetType().GetProperty("Time").GetValue(key));
 				Assert.Equal(new[] { 0, 0.4f }, s.EngineTimes(s.A, "X"));
+				Assert.Equal(new[] { 0, 0.4f }, Times(x));
 
 				// Values between keys interpolate, unless the track is Discrete.
 				UIFramework.SetTimelineTime(s.Id, 0.2f);
@@ -232,6 +237,7 @@ namespace Editor.Tests
 				s.Drop(s.A);
 				object x = s.AddTrack(s.A, "X");
 				UIFramework.SetTimelineKeyValue(s.Id, Id(s.A), "X", 1, "200");
+				Ui.Call(x, "AddKey", 0.25f, "50", true);
 				Ui.Call(s.Editor, "RefreshNodes");
 				Func<string, ToolBarButtonClickEventArgs> button = text => new ToolBarButtonClickEventArgs(Ui.Get<ToolBar>(s.Editor, "toolBar1").Buttons.Cast<ToolBarButton>().Single(b => b.Text == text));
 
@@ -240,8 +246,11 @@ namespace Editor.Tests
 				Ui.Call(s.Editor, "ToolbarButtonClicked", null, button("Stop"));
 				Assert.Equal("False", UIFramework.GetObjectPropertyValue(s.Id, "Playing"));
 
+				// A second AddEventTrack changes nothing.
+				Ui.Call(s.Editor, "ToolbarButtonClicked", null, button("AddEventTrack"));
 				Ui.Call(s.Editor, "ToolbarButtonClicked", null, button("AddEventTrack"));
 				Assert.Equal(new[] { "TimelineStarted", "TimelineEnded" }, s.EngineValues(s.Timeline, "Event"));
+				Assert.Single(s.Row(s.Timeline).Nodes);
 
 				Click(main.ObjectTree, s.A);
 				Ui.Get<TrackBar>(s.Editor, "trackBar1").Value = 50;
@@ -259,15 +268,24 @@ namespace Editor.Tests
 					TimelineRescaleDialog dialog = new TimelineRescaleDialog(s.Editor);
 					Ui.Get<TextBox>(dialog, "textBox1").Text = length;
 					Ui.Call(dialog, "okButton_Click", null, EventArgs.Empty);
-					Assert.Equal(length == "4" ? new float[] { 0, 4 } : new float[] { 0, 1 }, Times(x));
+					Assert.Equal(length == "4" ? new float[] { 0, 1, 4 } : new float[] { 0, 0.25f, 1 }, Times(x));
 				}
-				Assert.Equal(new float[] { 0, 4 }, s.EngineTimes(s.A, "X"));
+				Assert.Equal(new float[] { 0, 1, 4 }, s.EngineTimes(s.A, "X"));
 				Assert.Equal(4f, s.Editor.MaxTime);
 
-				// Delete removes a selected track.
+				// The time box takes seconds of the rescaled timeline, also when the slider does
+				// not move.
+				time.Text = "2";
+				Ui.Call(s.Editor, "textBox2_KeyPress", time, new KeyPressEventArgs('\r'));
+				Ui.Call(s.Editor, "textBox2_KeyPress", time, new KeyPressEventArgs('\r'));
+				Assert.Equal(50, Ui.Get<TrackBar>(s.Editor, "trackBar1").Value);
+				Assert.Equal("100", UIFramework.GetObjectPropertyValue(Id(s.A), "X"));
+
+				// Delete removes only the selected track.
 				s.Editor.treeView1.SelectedNode = s.Row(s.A).Nodes[0];
 				Ui.Call(s.Editor, "keyUp", s.Editor.treeView1, new KeyEventArgs(System.Windows.Forms.Keys.Delete));
 				Assert.Null(UIFramework.GetTimelineObjectProperties(s.Id, Id(s.A)));
+				Assert.Equal(new[] { "Event" }, UIFramework.GetTimelineObjectProperties(s.Id, s.Id));
 			});
 		}
 
@@ -278,7 +296,10 @@ namespace Editor.Tests
 			Ui.Run(main =>
 			{
 				Scene s = new Scene(main);
-				s.Drop(s.B, s.A);
+				TreeNode[] more = Enumerable.Range(0, 9).Select(i => Create(main, "Sprite")).ToArray();
+				s.Drop(new[] { s.B, s.A }.Concat(more).ToArray());
+				string[] order = s.Editor.treeView1.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+				Assert.Equal("Sprite11", order[10]);
 				object x = s.AddTrack(s.A, "X");
 				Ui.Call(x, "AddKey", 1f / 3f, "30", true);
 				Assert.Equal("0", UIFramework.GetObjectMetaData("tl_" + s.Id, "pos_" + Id(s.B)));
@@ -296,7 +317,7 @@ namespace Editor.Tests
 				s.B = main.ObjectTree.Nodes[2];
 				s.Open();
 
-				Assert.Equal(new[] { "Sprite2", "Sprite1" }, s.Editor.treeView1.Nodes.Cast<TreeNode>().Select(n => n.Text));
+				Assert.Equal(order, s.Editor.treeView1.Nodes.Cast<TreeNode>().Select(n => n.Text));
 				object loaded = s.Row(s.A).Nodes[0].Tag;
 				Assert.Equal(new[] { 0, 1f / 3f, 1 }, Times(loaded));
 				Assert.Equal("30", (string)Key(loaded, 1f / 3f).GetType().GetProperty("Value").GetValue(Key(loaded, 1f / 3f)));
