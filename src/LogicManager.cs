@@ -149,9 +149,7 @@ namespace Editor
         {
             if (m_HighlightedObject != null)
             {
-                // The dialog result is not checked, so Cancel still applies the colour the dialog
-                // last held.
-                m_ColorDialog.ShowDialog();
+                if (m_ColorDialog.ShowDialog() != DialogResult.OK) return;
                 m_HighlightedObject.m_ColorStateNormal = m_ColorDialog.Color;
                 SetHighlighted(m_HighlightedObject); // Refresh
             }
@@ -354,10 +352,9 @@ namespace Editor
         {
             if (m_HighlightedLink != null)
             {
-                // RemoveHightlight unhighlights the link but never clears m_HighlightedLink, so a
-                // later call unhighlights it again.
                 m_Editor.SetHighlightedLink("","","","",false);
                 m_HighlightedLink.Unhighlight();
+                m_HighlightedLink = null;
             }
 
             if (m_HighlightedObject != null)

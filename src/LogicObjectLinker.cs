@@ -418,13 +418,9 @@ namespace Editor
 	        m_Dragging = false;
         }
 
-        /// <summary>
-        /// The colour is applied even when the dialog is cancelled; it then returns its previous
-        /// colour.
-        /// </summary>
         public void ChangeColor(object sender, EventArgs e)
         {
-            m_ColorDialog.ShowDialog();
+            if (m_ColorDialog.ShowDialog() != DialogResult.OK) return;
             m_MethodPanel.BackColor = m_ColorDialog.Color;
 
             m_ParentObject.m_LogicManager.RefreshRequested();

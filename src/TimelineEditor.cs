@@ -453,7 +453,7 @@ namespace Editor
 																											 this.toolBarButton3,
                                                                                                              this.toolBarButton4};
 			this.toolBar1.Buttons.AddRange(toolBarButtons);
-            this.toolBar1.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.toolBar1.Dock = System.Windows.Forms.DockStyle.Top;
             this.toolBar1.DropDownArrows = true;
             this.toolBar1.ImageList = this.imageList1;
             this.toolBar1.Location = new System.Drawing.Point(0, 0);

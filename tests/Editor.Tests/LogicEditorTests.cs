@@ -133,6 +133,12 @@ namespace Editor.Tests
 				Assert.False(text.Enabled);
 				Assert.Equal("Game over", UIFramework.GetObjectInputEventData(Id(s.Group), s.SpriteBox.m_LogicName, "Clicked", s.TextBox.m_LogicName, "SetText"));
 
+				// The same link clicked again takes the highlight from the box, so Delete deletes no box.
+				Ui.Call(diamond, "LogicLinkDiamond_MouseDown", diamond.m_ClickPanel, new MouseEventArgs(MouseButtons.Left, 1, 2, 2, 0));
+				Assert.Null(s.Manager.GetHighlightedObject());
+				Ui.Call(s.Editor, "LogicEditor_KeyUp", s.Editor, new KeyEventArgs(Keys.Delete));
+				Assert.Equal(2, s.Manager.GetLogicObjects().Count);
+
 				diamond.deleteFromMenu(null, EventArgs.Empty);
 				Assert.Null(s.Links(s.SpriteBox, "Clicked"));
 				Assert.Empty(clicked.m_LinksLogic);
@@ -156,7 +162,13 @@ namespace Editor.Tests
 				s.SpriteBox.MenuInvoke_Output(null, EventArgs.Empty);
 				Ui.WaitFor(() => ((ObjectProxy)s.Text.Tag).GetProperty("Text") == "Go");
 
+				// Cancel in the shared colour dialog leaves the box's colour.
+				Color normal = s.SpriteBox.m_ColorStateNormal;
+				s.Manager.m_ColorDialog.Color = Color.Orange;
 				s.Manager.SetHighlighted(s.SpriteBox);
+				Assert.NotNull(Ui.Dismissing(() => Ui.Call(s.Manager, "MenuColorSelected_Click", null, EventArgs.Empty)));
+				Assert.Equal(normal, s.SpriteBox.m_ColorStateNormal);
+
 				s.Manager.MenuDelete_Click(null, EventArgs.Empty);
 				Assert.Null(s.SpriteBox.m_LogicPanel.Parent);
 				Assert.Equal(new[] { s.TextBox.m_LogicName }, s.Editor.VisualNames.Items.Cast<string>());
