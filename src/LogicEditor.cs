@@ -537,8 +537,7 @@ namespace Editor
 		public void CaculatePanelSize()
 		{
 			m_CurrentPanelSize.Width = this.LogicSplitter.Left;
-			// Uses the whole form height, so the title bar and borders are included.
-			m_CurrentPanelSize.Height = this.Height - this.LogicEdtorToolBar.Height ;
+			m_CurrentPanelSize.Height = this.ClientSize.Height - this.LogicEdtorToolBar.Height ;
 		}
 
 		private void LogicBackground_SizeChanged(object sender, System.EventArgs e)

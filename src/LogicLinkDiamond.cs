@@ -136,6 +136,7 @@ namespace Editor
             m_InputObj.m_LinkedTo.Remove(m_OutputObj);
 
             m_OutputObj.m_ParentPanel.Controls.Remove(m_ClickPanel);
+            m_ClickPanel.Dispose();
 
             m_OutputObj.m_LinksLogic.Remove(this);
         }

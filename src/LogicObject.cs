@@ -158,7 +158,10 @@ using System.Collections.Generic;
 			// of 0.6 gives 3.3 pt, which is raised to 4.
 			float fontSize =  (float)( (8.25 - ( scaleAmount * 8.25) ) );
 			fontSize = fontSize < 4 ? 4 : fontSize; 
+			System.Drawing.Font oldFont = m_LogicPanel.Font;
 			m_LogicPanel.Font = new System.Drawing.Font("Microsoft Sans Serif", fontSize, ((System.Drawing.FontStyle)(FontStyle.Bold)), GraphicsUnit.Point, ((System.Byte)(0)));
+			// Until the first Scale the panel shows the canvas's own font, which stays.
+			if (oldFont != m_LogicPanel.Parent.Font) oldFont.Dispose();
 		
 			m_ObjectTitle.Width = this.m_LogicPanel.Size.Width;
 			UpdateProperties();
@@ -324,7 +327,7 @@ using System.Collections.Generic;
 					offset = (int)(offset * scaleActual);
                     graphicsObj.DrawLine(pen1, startingPosX, startingPosY + offset, drawPosX2, startingPosY + offset);
                 }
-                pen1 = null;
+                pen1.Dispose();
             }
 
         }
@@ -545,14 +548,13 @@ using System.Collections.Generic;
                 return;
 
 			// The panel moves by the mouse offset in scaled pixels, while the stored original
-			// position moves by the offset multiplied by (1 + scale). That factor only
-			// approximates 1 / (1 - scale); at scale 0.5 it gives 1.5 where the inverse would be
-			// 2.
+			// position moves by the offset divided by (1 - scale); at scale 0.5 it moves twice as
+			// far.
 			int positionX = (e.X - m_DraggingStart.X) + m_DraggingPanel.Left;
 			int positionY = (e.Y - m_DraggingStart.Y) + m_DraggingPanel.Top;
 
-			int diffx = (int)(((e.X - m_DraggingStart.X) * (1.0f+m_LogicManager.m_CurrentScale) )  );
-			int diffy = (int)(((e.Y - m_DraggingStart.Y) * (1.0f + m_LogicManager.m_CurrentScale)));
+			int diffx = (int)(((e.X - m_DraggingStart.X) / (1.0f - m_LogicManager.m_CurrentScale) )  );
+			int diffy = (int)(((e.Y - m_DraggingStart.Y) / (1.0f - m_LogicManager.m_CurrentScale)));
 
 
 			m_OriginalPosition.X = diffx + m_OriginalPosition.X;

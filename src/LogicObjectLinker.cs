@@ -272,7 +272,9 @@ namespace Editor
             // exceeds about 0.27.
             if (newFont < 6) newFont = 6;
 
+            Font oldFont = m_ObjectTitle.Font;
             m_ObjectTitle.Font = new Font("Microsoft Sans Serif", newFont, FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0))); 
+            if (oldFont != m_ParentPanel.Font) oldFont.Dispose();
             
             m_ObjectTitle.Width = (int)(m_OriginalFontSize.Width  * negScale);
             m_ObjectTitle.Height = (int)(m_OriginalFontSize.Height * negScale);

@@ -243,6 +243,7 @@ namespace Editor
             propertyGrid.SelectedObject = null;
             propertyGrid.SelectedObjects = null;
             FillClassTree();
+            objectTable.Clear();
             RebuildProxyObjects(((TreeView)ObjectTree).Nodes);
         }
 
@@ -252,8 +253,6 @@ namespace Editor
         /// </summary>
         private void RebuildProxyObjects(TreeNodeCollection Nodes)
         {
-            objectTable.Clear();
-
             foreach (TreeNode Node in Nodes)
             {
                 ObjectProxy proxy = (ObjectProxy)Node.Tag;
@@ -1544,7 +1543,7 @@ namespace Editor
 
 		private void BrowseForImportObjects(object sender, System.EventArgs e)
 		{
-			openFileDialog1.ShowDialog();
+			if(openFileDialog1.ShowDialog() != DialogResult.OK) return;
 
 			openFileDialog1.Filter = "All files (*.*)|*.*";
 
@@ -1560,7 +1559,7 @@ namespace Editor
 			openFileDialog1.Title			= "Select Image XML data file";
 			openFileDialog1.InitialDirectory= UIFramework.GetWorkingPath();
 			openFileDialog1.Filter			= "xml files (*.xml)|*.xml|All files (*.*)|*.*";
-			openFileDialog1.ShowDialog();
+			if(openFileDialog1.ShowDialog() != DialogResult.OK) return;
 
 			String filename = openFileDialog1.FileName;
 			if((filename.Length > 0) && (CheckDirectory(filename) == true))
@@ -1570,7 +1569,7 @@ namespace Editor
 
 				folderBrowserDialog1.ShowNewFolderButton = false;
 				folderBrowserDialog1.Description		= "Select image path";
-				folderBrowserDialog1.ShowDialog();
+				if(folderBrowserDialog1.ShowDialog() != DialogResult.OK) return;
 				String path								= folderBrowserDialog1.SelectedPath;
 
 				if((path.Length > 0) && (CheckDirectory(path) == true))
@@ -1586,7 +1585,7 @@ namespace Editor
 			openFileDialog1.Title			= "Select Image file";
 			openFileDialog1.InitialDirectory= UIFramework.GetWorkingPath();
 			openFileDialog1.Filter			= "(*.png)|*.png|(*.jpg)|*.jpg|All files (*.*)|*.*";
-			openFileDialog1.ShowDialog();
+			if(openFileDialog1.ShowDialog() != DialogResult.OK) return;
 
 			String filename = openFileDialog1.FileName;
 			if((filename.Length > 0) && (CheckDirectory(filename) == true))
@@ -1754,7 +1753,7 @@ namespace Editor
 			folderBrowserDialog1.ShowNewFolderButton	= false;
 			folderBrowserDialog1.SelectedPath			= UIFramework.GetWorkingPath();
 			folderBrowserDialog1.Description			= "Select image path";
-			folderBrowserDialog1.ShowDialog();
+			if(folderBrowserDialog1.ShowDialog() != DialogResult.OK) return;
 			String path									= folderBrowserDialog1.SelectedPath;
 
 			if((path.Length > 0) && (CheckDirectory(path) == true))
@@ -1769,7 +1768,7 @@ namespace Editor
 			openFileDialog1.Title			= "Select Font XML data file";
 			openFileDialog1.InitialDirectory= UIFramework.GetWorkingPath();
 			openFileDialog1.Filter			= "xml files (*.xml)|*.xml|All files (*.*)|*.*";
-			openFileDialog1.ShowDialog();
+			if(openFileDialog1.ShowDialog() != DialogResult.OK) return;
 
 			String filename = openFileDialog1.FileName;
 			if((filename.Length > 0) && (CheckDirectory(filename) == true))
@@ -1778,7 +1777,7 @@ namespace Editor
 
 				folderBrowserDialog1.ShowNewFolderButton = false;
 				folderBrowserDialog1.Description		= "Select image path";
-				folderBrowserDialog1.ShowDialog();
+				if(folderBrowserDialog1.ShowDialog() != DialogResult.OK) return;
 				String path								= folderBrowserDialog1.SelectedPath;
 
 				if((path.Length > 0) && (CheckDirectory(path) == true))
@@ -2374,6 +2373,10 @@ namespace Editor
 				if(format == "System.Windows.Forms.TreeNode")
 				{
 					TreeNode sourceNode			= (TreeNode)e.Data.GetData(format);
+					if(sourceNode.Tag == null)
+					{
+						return;					// The root and category nodes hold no class
+					}
 					ClassProxy classProxy		= ((ObjectProxy)sourceNode.Tag).classProxy;
 					CreateNewObject(classProxy.GetName(), "", objectId, targetNodeList);
 
@@ -2490,6 +2493,11 @@ namespace Editor
 			String newClone						= SourceObjectId.Length > 0 ?
 				UIFramework.CloneObject(SourceObjectId, "") :
 				UIFramework.CreateObject(ClassName, "");
+			if((newClone == null) || (newClone == ""))
+			{
+				MessageBox.Show("The object you are creating allows only one instance. Object not created.", "Error", MessageBoxButtons.OK);
+				return;
+			}
 
 			if(ParentObjectId.Length > 0)
 			{
@@ -2551,7 +2559,7 @@ namespace Editor
                 ShowSave();
 				return true;
 			}
-			else if(e.KeyCode == Keys.Delete)
+			else if(e.KeyCode == Keys.Delete && !Tool_GridSize.Focused && !propertyWindow.PropertiesPanel.ContainsFocus)
 			{
 				if(this.ObjectTree.SelNodes.Count > 0)
 				{
@@ -2870,7 +2878,7 @@ namespace Editor
 		{
 			openFileDialog1.InitialDirectory	= UIFramework.GetWorkingPath();
 			openFileDialog1.Filter				= "All files (*.*)|*.*|Model (*.mdl)|*.mdl|Animated Mesh (*.ams)|*.ams|Skinned Mesh (*.sms)|*.sms|Text File ( *.txt )|*.txt|Dat File ( *.dat )|*.dat|XML (*.xml)|*.xml|Scene(*scn)|*.scn";
-			openFileDialog1.ShowDialog();
+			if(openFileDialog1.ShowDialog() != DialogResult.OK) return;
 
 			String filename						= openFileDialog1.FileName;
 			if((filename.Length > 0) && (CheckDirectory(filename) == true))
@@ -2884,7 +2892,7 @@ namespace Editor
 		{
 			openFileDialog1.Filter				= "Wave (*.wav)|*.wav|Ogg (*.ogg)|*.ogg|Midi (*.mid)|*.mid|Other ( *.* )|*.*";
 			openFileDialog1.InitialDirectory	= UIFramework.GetWorkingPath();
-			openFileDialog1.ShowDialog();
+			if(openFileDialog1.ShowDialog() != DialogResult.OK) return;
 
 			String filename						= openFileDialog1.FileName;
 			if((filename.Length > 0) && (CheckDirectory(filename) == true))
@@ -2907,7 +2915,7 @@ namespace Editor
 
 			folderBrowserDialog1.ShowNewFolderButton= false;
 			folderBrowserDialog1.Description		= "Select Working Path";
-			folderBrowserDialog1.ShowDialog();
+			if(folderBrowserDialog1.ShowDialog() != DialogResult.OK) return;
 			String path								= folderBrowserDialog1.SelectedPath;
 
 			if(path != "")
@@ -2942,7 +2950,7 @@ namespace Editor
 		{
 			if(Ready)
 				UIFramework.HandleKeyEvent(0, false);
-			if(this.propertyWindow != null && !this.propertyWindow.ContainsFocus && !this.dragView.ContainsFocus)
+			if(this.propertyWindow != null && !this.propertyWindow.ContainsFocus && (this.dragView == null || !this.dragView.ContainsFocus))
 			{
 				SetToolWindowsVisible(true);
 			}
@@ -3003,6 +3011,10 @@ namespace Editor
 				}
 			}
 
+			if(dragView == null)
+			{
+				return;							// The WorkSpace window was closed
+			}
 			if(!visible)
 			{
 				dragView.Hide();
@@ -3132,7 +3144,8 @@ namespace Editor
 
 		/// <summary>
 		/// Disabling first makes this run once per save request. It releases the lock taken by the
-		/// save handlers. An exception from the engine ends the save without a message.
+		/// save handlers. A file the engine could not write is reported, and the changes count as
+		/// unsaved again.
 		/// </summary>
 		private void SaveTimer_Tick(object sender, System.EventArgs e)
 		{
@@ -3141,11 +3154,15 @@ namespace Editor
 				SaveTimer.Enabled		= false;
 				m_Locked				= false;
 
-				UIFramework.SaveToFile(m_SavePath, false);
+				if(!UIFramework.SaveToFile(m_SavePath, false))
+				{
+					throw new IOException(m_SavePath);
+				}
 			}
 			catch(Exception exc)
 			{
-				exc.GetType();
+				m_AskForConfirmSaveAtEnd = true;
+				MessageBox.Show(this, "The file could not be written: " + exc.Message + ". FILE NOT SAVED!");
 			}
 
 		}
@@ -3170,7 +3187,7 @@ namespace Editor
 
 			folderBrowserDialog1.ShowNewFolderButton= false;
 			folderBrowserDialog1.Description		= "Select Working Path";
-			folderBrowserDialog1.ShowDialog();
+			if(folderBrowserDialog1.ShowDialog() != DialogResult.OK) return;
 			String path								= folderBrowserDialog1.SelectedPath;
 
 			if(path != "")
@@ -3254,8 +3271,11 @@ namespace Editor
             editorOptions.m_PropertiesWindowLeft = 150;
             editorOptions.m_MainWindowLeft = 0;
             editorOptions.m_MainWindowTop = 0;
-            this.dragView.Left = 200;
-            this.dragView.Top = 200;
+            if(this.dragView != null)
+            {
+                this.dragView.Left = 200;
+                this.dragView.Top = 200;
+            }
             this.UpdateWindowsLayout();
 		}
 

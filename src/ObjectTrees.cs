@@ -186,10 +186,8 @@ namespace Editor
 
 		private void ObjectTrees_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			System.Windows.Forms.MessageBox.Show( "Key down true: "+e.KeyCode );
 			if (m_MainForm != null)
 			{
-				System.Windows.Forms.MessageBox.Show( "Key down true: "+e.KeyCode );
 				bool oldState = m_MainForm.Ready;
 				m_MainForm.Ready = true;
 				m_MainForm.MainForm_KeyDown(sender, e);

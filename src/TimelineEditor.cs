@@ -76,8 +76,7 @@ namespace Editor
         public void RescaleTime(float time)
         {
             // Scale is the factor from the current timeline length to the requested one. Example:
-            // MaxTime 2 and a new time of 5 multiply every key time by 2.5. When MaxTime is 0, the
-            // factor is infinity or NaN.
+            // MaxTime 2 and a new time of 5 multiply every key time by 2.5.
             float Scale = time / MaxTime;
             foreach(TreeNode classnode in treeView1.Nodes)
                 foreach (TreeNode prop in classnode.Nodes)
@@ -90,8 +89,9 @@ namespace Editor
         private void DeleteSelectedObjects()
         {            
             // The selection is read once: under Mono, removing the selected node selects the next.
+            // The rows are walked in copies, so a removed row does not skip the one after it.
             TreeNode selected = treeView1.SelectedNode;
-            foreach (TreeNode classnode in treeView1.Nodes)
+            foreach (TreeNode classnode in new ArrayList(treeView1.Nodes))
             {
                 if (classnode == selected)
                 {
@@ -102,7 +102,7 @@ namespace Editor
                     continue;
                 }
                 
-                foreach (TreeNode prop in classnode.Nodes)
+                foreach (TreeNode prop in new ArrayList(classnode.Nodes))
                 {
                     TimelinePropertyEntry entry = (TimelinePropertyEntry)prop.Tag;
 
@@ -243,6 +243,10 @@ namespace Editor
                     entry.control.Invalidate();
                 }
             }
+            // With no key after time zero the timeline keeps the length of one second that it
+            // starts with, so times and track positions never divide by zero.
+            if (MaxTime == 0)
+                MaxTime = 1.0f;
         }
 
 
@@ -681,6 +685,7 @@ namespace Editor
                     // Track controls are children of the TreeView, not of the tree nodes, so they
                     // have to be removed one by one before the node goes.
                     treeView1.Controls.Remove(track.control);
+                    track.control.Dispose();
                 }
                 CurrentContextNode.Remove();
             }
@@ -695,6 +700,7 @@ namespace Editor
                 TimelinePropertyEntry track = (TimelinePropertyEntry) CurrentContextNode.Tag;
                 UIFramework.RemoveTimelineObjectProperty(GetObjectId(), track.obj.objectId, CurrentContextNode.Text);
                 treeView1.Controls.Remove(((TimelinePropertyEntry)CurrentContextNode.Tag).control);
+                track.control.Dispose();
       
                 CurrentContextNode.Remove();
             }
@@ -1107,8 +1113,7 @@ namespace Editor
             public int timeToX(float t)
             {
                 // Maps a time onto the track width, with MaxTime at the right edge. Example: with
-                // MaxTime 2 and width 400, time 0.5 gives x 100. When MaxTime is 0, float division
-                // gives infinity or NaN before the int cast.
+                // MaxTime 2 and width 400, time 0.5 gives x 100.
                 return (int)((t / editor.MaxTime) * control.Width);
             }
 

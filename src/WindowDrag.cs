@@ -314,7 +314,9 @@ namespace Editor
 		  if (scaleAmount == 0f) scaleAmount = 0.009;
 
       // The label grows with zoom: 24pt at scale 1, 48pt at scale 2.
-      ViewText.Font = new Font(ViewText.Font.FontFamily,(float) (24*scaleAmount));
+      Font oldFont = ViewText.Font;
+      ViewText.Font = new Font(oldFont.FontFamily,(float) (24*scaleAmount));
+      oldFont.Dispose();
       
       zoomAmount.Text = WorkSpace_Zoom.Value + "%";
       ResizeForm();      
