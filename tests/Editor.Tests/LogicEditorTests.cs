@@ -220,6 +220,13 @@ namespace Editor.Tests
 				Assert.Equal(50, Ui.Get<TrackBar>(s.Editor, "LogicEditorScroll").Value);
 				Assert.Equal(width, sprite.m_LogicPanel.Width);
 				Assert.Equal(new Rectangle(30, 40, 700, 500), s.Editor.Bounds);
+
+				// A box dragged while zoomed stays where it was dropped through F5.
+				Ui.Call(sprite, "LogicPanelObjectInstance_MouseDown", sprite.m_LogicPanel, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+				Ui.Call(sprite, "LogicPanelObjectInstance_MouseUp", sprite.m_LogicPanel, new MouseEventArgs(MouseButtons.Left, 1, 45, 5, 0));
+				int left = sprite.m_LogicPanel.Left;
+				Ui.Call(s.Editor, "LogicEditor_KeyUp", s.Editor, new KeyEventArgs(Keys.F5));
+				Assert.InRange(sprite.m_LogicPanel.Left, left - 1, left + 1);
 			});
 		}
 

@@ -176,6 +176,11 @@ namespace Editor.Tests
 				Assert.Equal(parentId, Id(hero));
 				Assert.Equal("Text1", hero.Nodes[0].Text);
 				Assert.Equal("Hello: world.", UIFramework.GetObjectPropertyValue(Id(hero.Nodes[0]), "Text"));
+
+				// A file the engine cannot write is reported and the changes stay unsaved.
+				Ui.Set(main, "m_SavePath", Path.Combine(Ui.TempDir, "missing", "scene.txt"));
+				Assert.NotNull(Ui.Dismissing(() => Ui.Call(main, "SaveTimer_Tick", null, EventArgs.Empty)));
+				Assert.True(Ui.Get<bool>(main, "m_AskForConfirmSaveAtEnd"));
 			});
 		}
 
@@ -218,9 +223,12 @@ namespace Editor.Tests
 			Ui.Run(main =>
 			{
 				TreeNode sprite = Create(main, "Sprite");
+				TreeNode text = Create(main, "Text", sprite);
 				ObjectProxy before = (ObjectProxy)sprite.Tag;
 				Menu(main, "menuItem24");
 				Assert.NotSame(before, sprite.Tag);
+				Assert.Same(sprite.Tag, main.GetObject(Id(sprite)));
+				Assert.Same(text.Tag, main.GetObject(Id(text)));
 				Assert.NotEqual(before.GetType(), sprite.Tag.GetType());
 				Assert.Equal(before.objectId, Id(sprite));
 
@@ -273,6 +281,13 @@ namespace Editor.Tests
 				Assert.Equal(new[] { "boom.wav" }, values("Sound", "Sound"));
 				Assert.Equal("Custom", StartTests.ClassNode(main, "Door").Parent.Text);
 
+				// Cancel in the file or folder dialog imports nothing.
+				File.WriteAllText(Path.Combine(dir, "tree.png"), "");
+				Ui.Get<OpenFileDialog>(main, "openFileDialog1").FileName = Path.Combine(dir, "rock.png");
+				Ui.Dismissing(() => Ui.Call(main, "BrowseForImportImage", null, EventArgs.Empty));
+				Ui.Dismissing(() => Ui.Call(main, "BrowseForImportImages", null, EventArgs.Empty));
+				Assert.Equal(new[] { "hero.png", "walk1", "walk2" }, values("Sprite", "Image"));
+
 				bool accepted = true;
 				Assert.Equal("Bad Path", Ui.Dismissing(() => accepted = (bool)Ui.Call(main, "CheckDirectory", "/elsewhere/hero.png")));
 				Assert.False(accepted);
@@ -296,6 +311,10 @@ namespace Editor.Tests
 
 				Ui.Call(main, "ObjectTreeDragDrop", main.ObjectTree, DropOn(StartTests.ClassNode(main, "Text"), sprite));
 				Assert.Equal(new[] { Id(sprite.Nodes[0]) }, UIFramework.GetObjectChildren(Id(sprite)));
+
+				// A category node holds no class and creates nothing.
+				Ui.Call(main, "ObjectTreeDragDrop", main.ObjectTree, DropOn(StartTests.ClassNode(main, "Text").Parent, sprite));
+				Assert.Single(UIFramework.GetObjectChildren(Id(sprite)));
 				Assert.Equal("Text", UIFramework.GetObjectClassName(Id(sprite.Nodes[0])));
 			});
 		}
@@ -366,6 +385,15 @@ namespace Editor.Tests
 				Click(main.ObjectTree, child);
 				Click(main.ObjectTree, parent);
 
+				// Delete typed in the property grid stays there.
+				Ui.Get<PropertyGrid>(main, "propertyGrid").Focus();
+				main.CheckKeysUp(new KeyEventArgs(Keys.Delete));
+				Assert.Equal(new[] { parentId }, UIFramework.GetRootObjectIds());
+
+				// A key in the objects window is handed on with no message box.
+				main.ObjectTree.Focus();
+				ObjectTrees objects = Ui.Get<ObjectTrees>(main, "objectsWindow");
+				Assert.Null(Ui.Dismissing(() => Ui.Call(objects, "ObjectTrees_KeyDown", objects, new KeyEventArgs(Keys.Delete))));
 				main.CheckKeysUp(new KeyEventArgs(Keys.Delete));
 				Assert.Null(UIFramework.GetObjectIds());
 				Assert.Empty(main.ObjectTree.Nodes);
@@ -482,6 +510,10 @@ namespace Editor.Tests
 				Assert.Equal(new Rectangle(50, 50, 250, 500), objects.Bounds);
 				Assert.Equal(new Rectangle(150, 150, 220, 600), properties.Bounds);
 				Assert.Equal(200, Ui.Get<WindowDrag>(main, "dragView").Left);
+
+				// With the WorkSpace window closed, the main window is still activated.
+				Ui.Get<WindowDrag>(main, "dragView").Close();
+				Ui.Call(main, "MainForm_Activated", main, EventArgs.Empty);
 
 				Menu(main, "menuItem37");
 				Assert.Same(Ui.Get<Panel>(main, "ObjectsPanel"), objects.ObjectsWindowPanel.Parent);

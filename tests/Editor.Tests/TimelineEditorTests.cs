@@ -134,6 +134,15 @@ namespace Editor.Tests
 				s.Editor.DeleteObject(null, EventArgs.Empty);
 				Assert.Equal(new[] { Id(s.A) }, UIFramework.GetTimelineObjects(s.Id));
 				Assert.Single(s.Editor.treeView1.Nodes);
+
+				// Delete with a row selected removes it, and the selected keys of the rows after it.
+				s.Drop(s.B);
+				object bx = s.AddTrack(s.B, "X");
+				Mouse(bx, "control_MouseDown", MouseButtons.Left, 1);
+				s.Editor.treeView1.SelectedNode = s.Row(s.A);
+				Ui.Call(s.Editor, "keyUp", s.Editor.treeView1, new KeyEventArgs(System.Windows.Forms.Keys.Delete));
+				Assert.Equal(new[] { Id(s.B) }, UIFramework.GetTimelineObjects(s.Id));
+				Assert.Equal(new float[] { 0 }, Times(bx));
 			});
 		}
 
@@ -185,6 +194,15 @@ namespace Editor.Tests
 				Ui.Call(s.Editor, "keyUp", s.Editor.treeView1, new KeyEventArgs(System.Windows.Forms.Keys.Delete));
 				Assert.Equal(new[] { moved }, s.EngineTimes(s.A, "X"));
 				Assert.Equal(new[] { moved }, Times(x));
+
+				// With only a key at time zero left, a key added halfway along is at half a second.
+				Ui.Call(x, "AddKey", 0f, "5", true);
+				Mouse(x, "control_MouseDown", MouseButtons.Left, moved);
+				Ui.Call(x, "DeleteSelectedKeys", null, EventArgs.Empty);
+				s.Editor.RefreshNodes();
+				Ui.Call(x, "control_MouseDown", TrackControl(x), new MouseEventArgs(MouseButtons.Right, 1, TrackControl(x).Width / 2, TrackControl(x).Height / 2 + 3, 0));
+				Ui.Call(x, "AddInterpKey", null, EventArgs.Empty);
+				Assert.Equal(0.5, Times(x)[1], 2);
 			});
 		}
 
