@@ -10,7 +10,7 @@ namespace Editor
 	{
 		private System.Windows.Forms.TabControl LogicEditorTab;
 		private System.Windows.Forms.TabPage LogicEditorTabGroups;
-		private System.Windows.Forms.Panel LogicEdtorToolBar;
+		private System.Windows.Forms.Panel LogicEditorToolBar;
 		private System.Windows.Forms.Panel LogicBackground;
 		private System.Windows.Forms.Panel DraggingPanel;
 		private System.Drawing.Point DraggingStart;
@@ -85,7 +85,7 @@ namespace Editor
 			this.VisualNames = new System.Windows.Forms.ListBox();
 			this.label2 = new System.Windows.Forms.Label();
 			this.LogicSplitter = new System.Windows.Forms.Splitter();
-			this.LogicEdtorToolBar = new System.Windows.Forms.Panel();
+			this.LogicEditorToolBar = new System.Windows.Forms.Panel();
 			this.LogicEditorScroll = new System.Windows.Forms.TrackBar();
 			this.label1 = new System.Windows.Forms.Label();
 			this.LogicBackground = new System.Windows.Forms.Panel();
@@ -98,7 +98,7 @@ namespace Editor
 			this.panel4.SuspendLayout();
 			this.panel1.SuspendLayout();
 			this.panel3.SuspendLayout();
-			this.LogicEdtorToolBar.SuspendLayout();
+			this.LogicEditorToolBar.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.LogicEditorScroll)).BeginInit();
 			this.SuspendLayout();
 			// 
@@ -247,17 +247,17 @@ namespace Editor
 			this.LogicSplitter.TabIndex = 1;
 			this.LogicSplitter.TabStop = false;
 			// 
-			// LogicEdtorToolBar
+			// LogicEditorToolBar
 			// 
-			this.LogicEdtorToolBar.BackColor = System.Drawing.SystemColors.ControlLight;
-			this.LogicEdtorToolBar.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-			this.LogicEdtorToolBar.Controls.Add(this.LogicEditorScroll);
-			this.LogicEdtorToolBar.Controls.Add(this.label1);
-			this.LogicEdtorToolBar.Dock = System.Windows.Forms.DockStyle.Top;
-			this.LogicEdtorToolBar.Location = new System.Drawing.Point(0, 0);
-			this.LogicEdtorToolBar.Name = "LogicEdtorToolBar";
-			this.LogicEdtorToolBar.Size = new System.Drawing.Size(576, 56);
-			this.LogicEdtorToolBar.TabIndex = 2;
+			this.LogicEditorToolBar.BackColor = System.Drawing.SystemColors.ControlLight;
+			this.LogicEditorToolBar.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
+			this.LogicEditorToolBar.Controls.Add(this.LogicEditorScroll);
+			this.LogicEditorToolBar.Controls.Add(this.label1);
+			this.LogicEditorToolBar.Dock = System.Windows.Forms.DockStyle.Top;
+			this.LogicEditorToolBar.Location = new System.Drawing.Point(0, 0);
+			this.LogicEditorToolBar.Name = "LogicEditorToolBar";
+			this.LogicEditorToolBar.Size = new System.Drawing.Size(576, 56);
+			this.LogicEditorToolBar.TabIndex = 2;
 			// 
 			// LogicEditorScroll
 			// 
@@ -319,7 +319,7 @@ namespace Editor
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(752, 574);
 			this.Controls.Add(this.LogicBackground);
-			this.Controls.Add(this.LogicEdtorToolBar);
+			this.Controls.Add(this.LogicEditorToolBar);
 			this.Controls.Add(this.LogicSplitter);
 			this.Controls.Add(this.LogicEditorTab);
 			this.KeyPreview = true;
@@ -334,7 +334,7 @@ namespace Editor
 			this.panel4.ResumeLayout(false);
 			this.panel1.ResumeLayout(false);
 			this.panel3.ResumeLayout(false);
-			this.LogicEdtorToolBar.ResumeLayout(false);
+			this.LogicEditorToolBar.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.LogicEditorScroll)).EndInit();
 			this.ResumeLayout(false);
 
@@ -347,7 +347,7 @@ namespace Editor
 			m_LogicManager.m_GroupName = this.Name;
 			m_LogicManager.Load(m_GroupsID);
 
-			LogicEdtorToolBar.Height = 32;
+			LogicEditorToolBar.Height = 32;
 			
 			RefreshHard();
 		}
@@ -534,10 +534,10 @@ namespace Editor
 			m_LogicManager.Scale((float)LogicEditorScroll.Value/(float)LogicEditorScroll.Maximum);
 		}
 
-		public void CaculatePanelSize()
+		public void CalculatePanelSize()
 		{
 			m_CurrentPanelSize.Width = this.LogicSplitter.Left;
-			m_CurrentPanelSize.Height = this.ClientSize.Height - this.LogicEdtorToolBar.Height ;
+			m_CurrentPanelSize.Height = this.ClientSize.Height - this.LogicEditorToolBar.Height ;
 		}
 
 		private void LogicBackground_SizeChanged(object sender, System.EventArgs e)
@@ -610,12 +610,12 @@ namespace Editor
 			ZoomTimer.Enabled = true;
 		}
 
-		public void SetHighlightedLink(string SouceLogicObjectID, string SourceOutputMethodName, string TargetLogicObjectID, string TargetInputMethodName, bool highlight)
+		public void SetHighlightedLink(string SourceLogicObjectID, string SourceOutputMethodName, string TargetLogicObjectID, string TargetInputMethodName, bool highlight)
 		{
 			if(highlight)
 			{
 				LogicLinkText.Enabled = true;
-				LogicLinkText.Text = UIFramework.GetObjectInputEventData(m_GroupsID, SouceLogicObjectID, SourceOutputMethodName, TargetLogicObjectID, TargetInputMethodName);
+				LogicLinkText.Text = UIFramework.GetObjectInputEventData(m_GroupsID, SourceLogicObjectID, SourceOutputMethodName, TargetLogicObjectID, TargetInputMethodName);
 				LogicLinkHelp.Text ="This text will describe the output property you can add";
 			}
 			else
@@ -629,7 +629,7 @@ namespace Editor
 			}
 			// The link is recorded after the branch on purpose, so the next unhighlight can save
 			// the text to it. Moving this above the branch would save the text to the wrong link.
-			m_LogicDataPassing[0] = SouceLogicObjectID;
+			m_LogicDataPassing[0] = SourceLogicObjectID;
 			m_LogicDataPassing[1] = SourceOutputMethodName;
 			m_LogicDataPassing[2] = TargetLogicObjectID;
 			m_LogicDataPassing[3] = TargetInputMethodName;

@@ -91,8 +91,8 @@ namespace Editor
 			        m_Highlighted = true;
 			        Refresh();
 		
-			        m_OutputObj.m_ParentObject.m_LogicManager.m_Editor.SetHighlightedLink(	m_OutputObj.m_ParentObject.m_LogicName, m_OutputObj.m_OuputInputName,
-																							m_InputObj.m_ParentObject.m_LogicName, m_InputObj.m_OuputInputName, true);
+			        m_OutputObj.m_ParentObject.m_LogicManager.m_Editor.SetHighlightedLink(	m_OutputObj.m_ParentObject.m_LogicName, m_OutputObj.m_OutputInputName,
+																							m_InputObj.m_ParentObject.m_LogicName, m_InputObj.m_OutputInputName, true);
 		        }
 
                 if (e.Button == MouseButtons.Right)
@@ -118,7 +118,7 @@ namespace Editor
         {
             // Local state is removed before telling UIFramework to drop the link.
             Delete();
-            UIFramework.UnlinkObjects(m_OutputObj.m_ParentObject.m_LogicManager.m_GroupName, m_OutputObj.m_ParentObject.m_LogicName, m_OutputObj.m_OuputInputName, m_InputObj.m_ParentObject.m_LogicName, m_InputObj.m_OuputInputName);            
+            UIFramework.UnlinkObjects(m_OutputObj.m_ParentObject.m_LogicManager.m_GroupName, m_OutputObj.m_ParentObject.m_LogicName, m_OutputObj.m_OutputInputName, m_InputObj.m_ParentObject.m_LogicName, m_InputObj.m_OutputInputName);            
         }
         
         /// <summary>
@@ -129,7 +129,7 @@ namespace Editor
         {
             if (m_Highlighted)
             {
-                m_OutputObj.m_ParentObject.m_LogicManager.RemoveHightlight();
+                m_OutputObj.m_ParentObject.m_LogicManager.RemoveHighlight();
             }
 
             m_OutputObj.m_LinkingTo.Remove(m_InputObj);

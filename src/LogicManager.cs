@@ -304,7 +304,7 @@ namespace Editor
         {
             // The old highlight is cleared first so the previous box gets back its normal colour
             // and border.
-            RemoveHightlight();
+            RemoveHighlight();
 
             m_HighlightedObject = obj;
             if (m_HighlightedObject != null)
@@ -344,11 +344,11 @@ namespace Editor
             // Selecting the link that is already highlighted does nothing, so it is not
             // unhighlighted and highlighted again.
             if (m_HighlightedLink == obj) return;
-            RemoveHightlight();    
+            RemoveHighlight();    
             m_HighlightedLink = obj;
         }
 
-        public void RemoveHightlight()
+        public void RemoveHighlight()
         {
             if (m_HighlightedLink != null)
             {
@@ -438,7 +438,7 @@ namespace Editor
             for (int i = 0; i < input_mi.Length; i++)
             {
                 LogicObjectLinker linker = (LogicObjectLinker)editorObject.m_InputMethods[i];
-                input_mi[i] = new MenuItem(linker.m_OuputInputName, input);
+                input_mi[i] = new MenuItem(linker.m_OutputInputName, input);
                 input_mi[i].Checked = linker.m_Visible;
                 // A linker that is already linked cannot be hidden, so its entry is disabled.
                 input_mi[i].Enabled = linker.m_LinkedTo.Count == 0;
@@ -450,7 +450,7 @@ namespace Editor
             for (int i = 0; i < output_mi.Length; i++)
             {
                 LogicObjectLinker linker = (LogicObjectLinker)editorObject.m_OutputMethods[i];
-                output_mi[i] = new MenuItem(linker.m_OuputInputName, outputs);
+                output_mi[i] = new MenuItem(linker.m_OutputInputName, outputs);
                 output_mi[i].Checked = linker.m_Visible;
                 output_mi[i].Enabled = linker.m_LinkingTo.Count == 0;
             }
@@ -487,7 +487,7 @@ namespace Editor
 
             if (m_HighlightedObject == deleteMe)
             {
-                RemoveHightlight();
+                RemoveHighlight();
             }
 
             deleteMe.deleteMe();

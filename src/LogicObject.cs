@@ -419,7 +419,7 @@ using System.Collections.Generic;
             // with the same name.
             for (int i = 0; i < m_OutputMethods.Count; i++)
             {
-                if (((LogicObjectLinker)m_OutputMethods[i]).m_OuputInputName == name)
+                if (((LogicObjectLinker)m_OutputMethods[i]).m_OutputInputName == name)
                 {
                     return (LogicObjectLinker)m_OutputMethods[i];
                 }
@@ -427,7 +427,7 @@ using System.Collections.Generic;
 
             for (int i = 0; i < m_InputMethods.Count; i++)
             {
-                if (((LogicObjectLinker)m_InputMethods[i]).m_OuputInputName == name)
+                if (((LogicObjectLinker)m_InputMethods[i]).m_OutputInputName == name)
                 {
                     return (LogicObjectLinker)m_InputMethods[i];
                 }
@@ -506,7 +506,7 @@ using System.Collections.Generic;
             for (int i = 0; i < m_InputMethods.Count; i++)
             {
                 LogicObjectLinker linker = (LogicObjectLinker)m_InputMethods[i];
-                if (linker.m_OuputInputName == menu_sender.Text)
+                if (linker.m_OutputInputName == menu_sender.Text)
                 {                
                     linker.SetVisible(menu_sender.Checked);
                     UpdateProperties();
@@ -524,7 +524,7 @@ using System.Collections.Generic;
             for (int i = 0; i < m_OutputMethods.Count; i++)
             {
                 LogicObjectLinker linker = (LogicObjectLinker)m_OutputMethods[i];
-                if (linker.m_OuputInputName == menu_sender.Text)
+                if (linker.m_OutputInputName == menu_sender.Text)
                 {
                     linker.SetVisible(menu_sender.Checked);
                     UpdateProperties();

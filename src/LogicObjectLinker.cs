@@ -25,7 +25,7 @@ namespace Editor
         /// <summary>
         /// The name of this specific output/input logic method
         /// </summary>
-        public string m_OuputInputName;
+        public string m_OutputInputName;
         /// <summary>
         /// The panel that represents this logic
         /// </summary>
@@ -50,7 +50,7 @@ namespace Editor
         /// <summary>
         /// Unscaled title label size, the base Scale multiplies for the label.
         /// </summary>
-        Size         m_OriginalFontSize;
+        Size         m_OriginalTitleSize;
         /// <summary>
         /// True for handles placed left of the object, which never start a drag; only the other
         /// side can begin a link.
@@ -95,7 +95,7 @@ namespace Editor
         public LogicObjectLinker(LogicObject parentObject, string name, bool leftSide)
         {
             m_ParentObject = parentObject;
-            m_OuputInputName = name;
+            m_OutputInputName = name;
             m_LeftSide = leftSide;
             m_Visible = true;
             m_ParentPanel = parentObject.m_LogicManager.m_Background;
@@ -115,9 +115,9 @@ namespace Editor
             m_MethodPanel.MouseMove += new MouseEventHandler(m_MethodPanel_MouseMove);
             m_MethodPanel.MouseUp += new MouseEventHandler(m_MethodPanel_MouseUp);
 
-            m_OriginalFontSize = new Size(70, 14);
+            m_OriginalTitleSize = new Size(70, 14);
             m_ObjectTitle = new Label();
-            m_ObjectTitle.Size = m_OriginalFontSize;
+            m_ObjectTitle.Size = m_OriginalTitleSize;
             m_ObjectTitle.Text = name;
             m_ObjectTitle.TextAlign = leftSide ? ContentAlignment.MiddleRight : ContentAlignment.MiddleLeft;
 
@@ -131,14 +131,14 @@ namespace Editor
         /// </summary>
         public void Invoke(object sender, EventArgs e)
         {
-            UIFramework.InvokeObjectOutputEvent(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OuputInputName);
+            UIFramework.InvokeObjectOutputEvent(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OutputInputName);
         }
 
         public void Save()
         {
             // Metadata key is group, logic name and event name joined with no separator; Load must
             // build the same string.
-            string objectTitle = m_ParentObject.m_LogicManager.m_GroupName + m_ParentObject.m_LogicName + m_OuputInputName;
+            string objectTitle = m_ParentObject.m_LogicManager.m_GroupName + m_ParentObject.m_LogicName + m_OutputInputName;
 
             // Empty-string concatenation turns the bool and colour bytes into text; Load reads
             // them back with Convert.
@@ -165,7 +165,7 @@ namespace Editor
         /// </summary>
         public void Load()
         {
-            string objectTitle = m_ParentObject.m_LogicManager.m_GroupName + m_ParentObject.m_LogicName + m_OuputInputName;
+            string objectTitle = m_ParentObject.m_LogicManager.m_GroupName + m_ParentObject.m_LogicName + m_OutputInputName;
 
             // if this hasnt been saved, then we should leave it alone.
             if (UIFramework.GetObjectMetaData(objectTitle, "SAVED") == "1")
@@ -179,7 +179,7 @@ namespace Editor
             }
 
             // Null means no stored links; each entry names the target as "object.event".
-            string[] links = UIFramework.GetObjectEventLinks(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OuputInputName);
+            string[] links = UIFramework.GetObjectEventLinks(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OutputInputName);
             if (links != null)
             {
                 for (int i = 0; i < links.Length; i++)
@@ -276,8 +276,8 @@ namespace Editor
             m_ObjectTitle.Font = new Font("Microsoft Sans Serif", newFont, FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0))); 
             if (oldFont != m_ParentPanel.Font) oldFont.Dispose();
             
-            m_ObjectTitle.Width = (int)(m_OriginalFontSize.Width  * negScale);
-            m_ObjectTitle.Height = (int)(m_OriginalFontSize.Height * negScale);
+            m_ObjectTitle.Width = (int)(m_OriginalTitleSize.Width  * negScale);
+            m_ObjectTitle.Height = (int)(m_OriginalTitleSize.Height * negScale);
 
             m_MethodPanel.Width = (int)(m_OriginalSize.Width * negScale);
             m_MethodPanel.Height = (int)(m_OriginalSize.Height * negScale);
@@ -385,7 +385,7 @@ namespace Editor
                             bool result;
                             // The link is recorded locally only if UIFramework accepts it, keeping
                             // the editor and engine in step.
-                            result = UIFramework.LinkObjects(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OuputInputName, lol.m_ParentObject.m_LogicName, lol.m_OuputInputName);
+                            result = UIFramework.LinkObjects(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OutputInputName, lol.m_ParentObject.m_LogicName, lol.m_OutputInputName);
                             if (result == true)
                             {
                                 m_LinkingTo.Add(lol);

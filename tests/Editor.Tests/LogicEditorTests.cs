@@ -83,8 +83,8 @@ namespace Editor.Tests
 			Ui.Run(main =>
 			{
 				Scene s = new Scene(main);
-				Assert.Equal(new[] { "Show", "Hide", "SetText" }, s.TextBox.m_InputMethods.Cast<LogicObjectLinker>().Select(l => l.m_OuputInputName));
-				Assert.Equal(new[] { "Clicked" }, s.SpriteBox.m_OutputMethods.Cast<LogicObjectLinker>().Select(l => l.m_OuputInputName));
+				Assert.Equal(new[] { "Show", "Hide", "SetText" }, s.TextBox.m_InputMethods.Cast<LogicObjectLinker>().Select(l => l.m_OutputInputName));
+				Assert.Equal(new[] { "Clicked" }, s.SpriteBox.m_OutputMethods.Cast<LogicObjectLinker>().Select(l => l.m_OutputInputName));
 				Assert.Same(s.Manager.m_Background, s.TextBox.m_LogicPanel.Parent);
 				Assert.Same(s.Manager.m_Background, s.TextBox.GetLogicLinker("SetText").m_MethodPanel.Parent);
 				Assert.True(s.TextBox.GetLogicLinker("SetText").m_MethodPanel.Right <= s.TextBox.m_LogicPanel.Left);
