@@ -153,8 +153,7 @@ namespace Editor
         public static String GetClassPropertyType(String ClassName, String PropertyName)
         {
             IntPtr ptr = InternalGetClassPropertyType(ClassName, PropertyName);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetObjectPropertyDescription", CharSet = CharSet.Ansi)]
         public static extern IntPtr InternalGetObjectPropertyDescription(String ClassName, String PropertyName);
@@ -162,8 +161,7 @@ namespace Editor
         public static String GetObjectPropertyDescription(String ClassName, String PropertyName)
         {
             IntPtr ptr = InternalGetObjectPropertyDescription(ClassName, PropertyName);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetObjectPropertyCustomType", CharSet = CharSet.Ansi)]
         public static extern IntPtr InternalGetObjectPropertyCustomType(String ClassName, String PropertyName);
@@ -171,8 +169,7 @@ namespace Editor
         public static String GetObjectPropertyCustomType(String ClassName, String PropertyName)
         {
             IntPtr ptr = InternalGetObjectPropertyCustomType(ClassName, PropertyName);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetCustomTypeValues", CharSet = CharSet.Ansi)]
         private static extern IntPtr InternalGetCustomTypeValues(String TypeId);
@@ -199,8 +196,7 @@ namespace Editor
         public static String GetObjectPropertyCategory(String ClassName, String PropertyName)
         {
             IntPtr ptr = InternalGetObjectPropertyCategory(ClassName, PropertyName);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetObjectPropertyValue", CharSet = CharSet.Ansi)]
         public static extern IntPtr InternalGetObjectPropertyValue(String ObjectId, String PropertyName);
@@ -211,24 +207,21 @@ namespace Editor
         public static String GetObjectPropertyValue(String ObjectId, String PropertyName)
         {
             IntPtr ptr = InternalGetObjectPropertyValue(ObjectId, PropertyName);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetObjectClassName", CharSet = CharSet.Ansi)]
         public static extern IntPtr InternalGetObjectClassName(String ObjectId);
         public static String GetObjectClassName(String ObjectId)
         {
             IntPtr ptr = InternalGetObjectClassName(ObjectId);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetClassCategory", CharSet = CharSet.Ansi)]
         public static extern IntPtr InternalGetClassCategory(String ClassId);
         public static String GetClassCategory(String ClassId)
         {
             IntPtr ptr = InternalGetClassCategory(ClassId);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetObjectChildren", CharSet = CharSet.Ansi)]
         private static extern IntPtr InternalGetObjectChildren(String ObjectId);
@@ -251,16 +244,14 @@ namespace Editor
         public static String GetPropertyDefaultValue(String ClassName, String PropertyName)
         {
             IntPtr ptr = InternalGetPropertyDefaultValue(ClassName, PropertyName);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetObjectParent", CharSet = CharSet.Ansi)]
         public static extern IntPtr InternalGetObjectParent(String ObjectId);
         public static String GetObjectParent(String ObjectId)
         {
             IntPtr ptr = InternalGetObjectParent(ObjectId);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", CharSet = CharSet.Ansi)]
         unsafe public static extern bool AddObject(String ChildObjectId, String ParentObjectId);
@@ -273,8 +264,7 @@ namespace Editor
         public static String GetObjectName(String ObjectId)
         {
             IntPtr ptr = InternalGetObjectName(ObjectId);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", CharSet = CharSet.Ansi)]
         unsafe public static extern void AddObjectToSelection(String ObjectId);
@@ -401,22 +391,20 @@ namespace Editor
         public static String GetObjectMetaData(String ObjectId, String DataTag)
         {
             IntPtr ptr = InternalGetObjectMetaData(ObjectId, DataTag);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", EntryPoint = "GetObjectInputEventData", CharSet = CharSet.Ansi)]
-        public static extern IntPtr InternalGetObjectInputEventData(String LogicGroupId, String SourceLogicObjectId, String SourceOutputEventId, String TargetLogicObjectId, String TagetInputEventId);
+        public static extern IntPtr InternalGetObjectInputEventData(String LogicGroupId, String SourceLogicObjectId, String SourceOutputEventId, String TargetLogicObjectId, String TargetInputEventId);
         /// <summary>
         /// Uses the same five-part key as LinkObjects; the data is stored per link.
         /// </summary>
-        public static String GetObjectInputEventData(String LogicGroupId, String SourceLogicObjectId, String SourceOutputEventId, String TargetLogicObjectId, String TagetInputEventId)
+        public static String GetObjectInputEventData(String LogicGroupId, String SourceLogicObjectId, String SourceOutputEventId, String TargetLogicObjectId, String TargetInputEventId)
         {
-            IntPtr ptr = InternalGetObjectInputEventData(LogicGroupId, SourceLogicObjectId, SourceOutputEventId, TargetLogicObjectId, TagetInputEventId);
-            String Result = Marshal.PtrToStringAnsi(ptr);
-            return Result;
+            IntPtr ptr = InternalGetObjectInputEventData(LogicGroupId, SourceLogicObjectId, SourceOutputEventId, TargetLogicObjectId, TargetInputEventId);
+            return Marshal.PtrToStringAnsi(ptr);
         }
         [DllImport("Framework.dll", CharSet = CharSet.Ansi)]
-        unsafe public static extern bool SetObjectInputEventDataValue(String LogicGroupId, String SourceLogicObjectId, String SourceOutputEventId, String TargetLogicObjectId, String TagetInputEventId, String InputEventDataValue);
+        unsafe public static extern bool SetObjectInputEventDataValue(String LogicGroupId, String SourceLogicObjectId, String SourceOutputEventId, String TargetLogicObjectId, String TargetInputEventId, String InputEventDataValue);
         [DllImport("Framework.dll", EntryPoint = "GetTimelineObjects", CharSet = CharSet.Ansi)]
         private static extern IntPtr InternalGetTimelineObjects(String TimelineId);
         public static String[] GetTimelineObjects(String TimelineId)
