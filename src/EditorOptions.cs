@@ -79,9 +79,7 @@ namespace Editor
 					case "Boolean":
 						f.SetValue(this, Boolean.Parse(val));
 						break;
-					// FieldType.Name for float is "Single", so this case never matches, and float
-					// fields would be left unchanged.
-					case "Float32":
+					case "Single":
 						f.SetValue(this, float.Parse(val));
 						break;
 				}
