@@ -11,20 +11,20 @@ namespace Editor
   public class ClassProxy
   {
     private TypeBuilder typeBuilder;
-    private ModuleBuilder moduleBulder;
+    private ModuleBuilder moduleBuilder;
     private Type objectType;
     private ObjectProxy classObject;
     private string name;
 
     public ClassProxy(ModuleBuilder mb, string className)
     {
-      moduleBulder=mb;
+      moduleBuilder=mb;
  			// Generated types derive from ObjectProxy, so SetProperty and GetProperty reach their
  			// "m_" fields by reflection.
  			Type parentType=Type.GetType("Editor.ObjectProxy");
       // NotPublic keeps the generated type internal to the dynamic module. It is still created by
       // name through reflection.
-      typeBuilder=moduleBulder.DefineType(className, TypeAttributes.NotPublic,  parentType);
+      typeBuilder=moduleBuilder.DefineType(className, TypeAttributes.NotPublic,  parentType);
       name=className;
     }
 
@@ -44,15 +44,14 @@ namespace Editor
 			// as help text and grouping.
 			Type[] paramTypes = { typeof(string) }; 
 			ConstructorInfo c=typeof(DescriptionAttribute).GetConstructor(paramTypes);
-			object[] paramValues = { Description };
-			CustomAttributeBuilder pa1 = new CustomAttributeBuilder(c, paramValues);
-			propertyBuilder.SetCustomAttribute(pa1);
+			object[] descriptionValues = { Description };
+			CustomAttributeBuilder descriptionAttribute = new CustomAttributeBuilder(c, descriptionValues);
+			propertyBuilder.SetCustomAttribute(descriptionAttribute);
 			
-			Type[] paramTypes2 = { typeof(string) }; 
-			c=typeof(CategoryAttribute).GetConstructor(paramTypes2);
-			object[] paramValues2 = { Category };
-			CustomAttributeBuilder pa1c = new CustomAttributeBuilder(c, paramValues2);
-			propertyBuilder.SetCustomAttribute(pa1c);
+			c=typeof(CategoryAttribute).GetConstructor(paramTypes);
+			object[] categoryValues = { Category };
+			CustomAttributeBuilder categoryAttribute = new CustomAttributeBuilder(c, categoryValues);
+			propertyBuilder.SetCustomAttribute(categoryAttribute);
 
 			//generate get and set methods
       MethodBuilder methodBuilderGet = typeBuilder.DefineMethod("Get"+fieldName, MethodAttributes.Public, fieldType, new Type[0]);
