@@ -14,7 +14,7 @@ namespace Editor
 		private System.Windows.Forms.Panel LogicBackground;
 		private System.Windows.Forms.Panel DraggingPanel;
 		private System.Drawing.Point DraggingStart;
-		private System.Collections.ArrayList m_ArrayList;
+		private System.Collections.ArrayList m_LogicObjects;
 		private MainForm m_MainForm;
 		public System.Drawing.Size m_CurrentPanelSize;
 		private LogicManager	m_LogicManager;
@@ -44,7 +44,7 @@ namespace Editor
 		{
 			m_MainForm = mainForm;
 			m_GroupsID = groupsID;
-			m_ArrayList = new ArrayList();
+			m_LogicObjects = new ArrayList();
 			m_LogicDataPassing = new string[] { "", "", "", "" };
 
 			InitializeComponent();
@@ -427,17 +427,15 @@ namespace Editor
 
 		private void LogicBackground_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			TreeNode node = null;
-			ArrayList files = (ArrayList) e.Data.GetData("System.Collections.ArrayList");
-			if (files == null)
+			ArrayList draggedNodes = (ArrayList) e.Data.GetData("System.Collections.ArrayList");
+			if (draggedNodes == null)
 			{
 				return;
 			}
 			// One pass per dragged tree node. A node without a proxy, or with an empty objectId,
 			// ends the whole drop, so any later nodes are not added.
-			foreach(TreeNode item in files)
+			foreach(TreeNode node in draggedNodes)
 			{
-				node = (TreeNode) item;
 				ObjectProxy	op = (ObjectProxy) node.Tag;
 
 				if(op == null)
@@ -474,7 +472,7 @@ namespace Editor
 
 		public void AddLogicInstance(LogicObject obj, string logicID)
 		{
-			m_ArrayList.Add(obj);
+			m_LogicObjects.Add(obj);
 			VisualNames.Items.Add(logicID);
 			this.SetSelected(logicID);
 		}
@@ -483,24 +481,22 @@ namespace Editor
 		{
 			e.Effect = e.AllowedEffect;
 
-			TreeNode node = null;
-			ArrayList files = (ArrayList) e.Data.GetData("System.Collections.ArrayList");
-			if (files == null)
+			ArrayList draggedNodes = (ArrayList) e.Data.GetData("System.Collections.ArrayList");
+			if (draggedNodes == null)
 			{
 				e.Effect = DragDropEffects.None;
 				return;
 			}
 
-			foreach(TreeNode item in files)
+			foreach(TreeNode node in draggedNodes)
 			{
 				// Refuses a drop of the node whose text is the name of this window's group, whose
 				// id is this window's Name, so a group cannot be dropped into itself.
-				if(item.Text == UIFramework.GetObjectName(this.Name))
+				if(node.Text == UIFramework.GetObjectName(this.Name))
 				{
 					e.Effect = DragDropEffects.None;
 					return;
 				}
-				node = (TreeNode) item;
 				ObjectProxy	op = (ObjectProxy) node.Tag;
 
 				if(op == null)

@@ -235,15 +235,15 @@ using System.Collections.Generic;
 					// The vertical spine runs from the top slot to the bottom slot. With 4 visible
 					// linkers there are 3 beyond the first; 2 of them sit above at 25 and 50, and
 					// 1 sits below at 25, all before scaling.
-					int scaleAmount2 = (int)((System.Math.Ceiling((double)numVisibleMethods / 2.0f) * 25.0) * scaleActual);
-					int scaleAmount3 = (int)(((numVisibleMethods - (int)System.Math.Ceiling((double)numVisibleMethods / 2.0f)) * 25) * scaleActual);
-					graphicsObj.DrawLine(m_PenToDraw, drawPosX2, startingPosY - scaleAmount2, drawPosX2, drawPosY2 + scaleAmount3);
+					int spineAbove = (int)((System.Math.Ceiling((double)numVisibleMethods / 2.0f) * 25.0) * scaleActual);
+					int spineBelow = (int)(((numVisibleMethods - (int)System.Math.Ceiling((double)numVisibleMethods / 2.0f)) * 25) * scaleActual);
+					graphicsObj.DrawLine(m_PenToDraw, drawPosX2, startingPosY - spineAbove, drawPosX2, drawPosY2 + spineBelow);
 				}
 
 				for (int numLinkNodes = 0; numLinkNodes < visibleMethods.Count; numLinkNodes++)
 				{
-					LogicObjectLinker m_link = (LogicObjectLinker)visibleMethods[numLinkNodes];
-					drawPosX2 = m_link.GetXToDrawTo();
+					LogicObjectLinker link = (LogicObjectLinker)visibleMethods[numLinkNodes];
+					drawPosX2 = link.GetXToDrawTo();
 
 					// Slots alternate below and above the centre at steps of 25: index 0 gives 0,
 					// 1 gives -25, 2 gives 25, 3 gives -50 and 4 gives 50. The same pattern
@@ -254,12 +254,12 @@ using System.Collections.Generic;
 					m_PenToDraw.Color = Color.Blue;
 					graphicsObj.DrawLine(m_PenToDraw, startingPosX, startingPosY + offset, drawPosX2, startingPosY + offset);
 
-					if (m_link.m_LinkingTo != null)
+					if (link.m_LinkingTo != null)
 					{
-						for (int numLinked = 0; numLinked < m_link.m_LinkingTo.Count; numLinked++)
+						for (int numLinked = 0; numLinked < link.m_LinkingTo.Count; numLinked++)
 						{
-							LogicObjectLinker linking_to = (LogicObjectLinker)m_link.m_LinkingTo[numLinked];
-							m_PenToDraw.Color = m_link.m_MethodPanel.BackColor; 
+							LogicObjectLinker linking_to = (LogicObjectLinker)link.m_LinkingTo[numLinked];
+							m_PenToDraw.Color = link.m_MethodPanel.BackColor; 
 							// Each link is drawn in its source linker's colour, from that linker
 							// to the centre of its target panel.
 							graphicsObj.DrawLine(m_PenToDraw, drawPosX2 + linking_to.m_MethodPanel.Width / 2, startingPosY + offset, linking_to.m_MethodPanel.Left + linking_to.m_MethodPanel.Width / 2, linking_to.m_MethodPanel.Top + linking_to.m_MethodPanel.Height / 2);
@@ -313,9 +313,9 @@ using System.Collections.Generic;
 
                 if (numVisibleMethods > 0)
                 {
-					int scaleAmount2 = (int)((System.Math.Ceiling((double)numVisibleMethods / 2.0f) * 25.0) * scaleActual);
-					int scaleAmount3 = (int)(((numVisibleMethods - (int)System.Math.Ceiling((double)numVisibleMethods / 2.0f)) * 25) * scaleActual);
-                    graphicsObj.DrawLine(pen1, drawPosX2, startingPosY - scaleAmount2, drawPosX2, drawPosY2 + scaleAmount3);
+					int spineAbove = (int)((System.Math.Ceiling((double)numVisibleMethods / 2.0f) * 25.0) * scaleActual);
+					int spineBelow = (int)(((numVisibleMethods - (int)System.Math.Ceiling((double)numVisibleMethods / 2.0f)) * 25) * scaleActual);
+                    graphicsObj.DrawLine(pen1, drawPosX2, startingPosY - spineAbove, drawPosX2, drawPosY2 + spineBelow);
                 }
 
 

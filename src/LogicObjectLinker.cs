@@ -196,17 +196,17 @@ namespace Editor
                     // error.
                     if (obj != null)
                     {
-                        LogicObjectLinker lolDest = obj.GetLogicLinker(parts[1]);
+                        LogicObjectLinker targetLinker = obj.GetLogicLinker(parts[1]);
 
                         // we dont check saved here, because saved only refers to visiblity and color changes. we'll check for this in the save everything part, later.
                         {
-                            if (lolDest != null)
+                            if (targetLinker != null)
                             {
                                 // Both sides are recorded plus one diamond, the same three steps
                                 // as a drag link; LogicLinkDiamond.Delete undoes them.
-                                m_LinkingTo.Add(lolDest);
-                                lolDest.m_LinkedTo.Add(this);
-                                m_LinksLogic.Add(new LogicLinkDiamond(this, lolDest));
+                                m_LinkingTo.Add(targetLinker);
+                                targetLinker.m_LinkedTo.Add(this);
+                                m_LinksLogic.Add(new LogicLinkDiamond(this, targetLinker));
                             }
                         }
                     }
@@ -366,14 +366,14 @@ namespace Editor
 	        if (m_Dragging)
 	        {
 		        // check to see if we let go over another one of these panels, thus creating a link
-		        LogicObjectLinker lol = m_ParentObject.m_LogicManager.GetObjectAtPoint(new Point(m_MethodPanel.Left+e.X, m_MethodPanel.Top+e.Y));
-		        if (lol != null)
+		        LogicObjectLinker targetLinker = m_ParentObject.m_LogicManager.GetObjectAtPoint(new Point(m_MethodPanel.Left+e.X, m_MethodPanel.Top+e.Y));
+		        if (targetLinker != null)
 		        {
                     // A drop on another handle of the same instance is refused; a different
                     // instance with the same m_Name gets a separate message.
-                    if (lol.m_ParentObject != this.m_ParentObject)
+                    if (targetLinker.m_ParentObject != this.m_ParentObject)
                     {
-                        if (lol.m_ParentObject.m_Name == m_ParentObject.m_Name)
+                        if (targetLinker.m_ParentObject.m_Name == m_ParentObject.m_Name)
                         {
                             MessageBox.Show(m_ParentObject.m_LogicManager.m_Editor,
                                             "An Object may not link to its self.", "Unable to link", 
@@ -385,12 +385,12 @@ namespace Editor
                             bool result;
                             // The link is recorded locally only if UIFramework accepts it, keeping
                             // the editor and engine in step.
-                            result = UIFramework.LinkObjects(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OutputInputName, lol.m_ParentObject.m_LogicName, lol.m_OutputInputName);
+                            result = UIFramework.LinkObjects(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OutputInputName, targetLinker.m_ParentObject.m_LogicName, targetLinker.m_OutputInputName);
                             if (result == true)
                             {
-                                m_LinkingTo.Add(lol);
-                                lol.m_LinkedTo.Add(this);
-                                m_LinksLogic.Add(new LogicLinkDiamond(this, lol));
+                                m_LinkingTo.Add(targetLinker);
+                                targetLinker.m_LinkedTo.Add(this);
+                                m_LinksLogic.Add(new LogicLinkDiamond(this, targetLinker));
                                 Refresh();
                             }
                         }
