@@ -60,7 +60,7 @@ namespace Editor
                 if (r > 255) r = 255;
                 if (g > 255) g = 255;
                 if (b > 255) b = 255;
-                m_ClickPanel.BackColor = Color.FromArgb((int)((Int16)r), (int)((Int16)g), (int)((Int16)b));
+                m_ClickPanel.BackColor = Color.FromArgb(r, g, b);
 
                 m_OutputObj.m_ParentObject.m_LogicManager.SetBorderStyle(m_ClickPanel, BorderStyle.Fixed3D);
             }

@@ -225,7 +225,7 @@ namespace Editor
             {
                 scaleTo = 0f;
             }
-            m_CurrentScale = (float)scaleTo;
+            m_CurrentScale = scaleTo;
 
             for (int i = 0; i < m_LogicObjects.Count; i++)
             {
@@ -320,7 +320,7 @@ namespace Editor
                 green = green > 255 ? 255 : green;
                 blue = blue > 255 ? 255 : blue;
                           
-                m_HighlightedObject.m_LogicPanel.BackColor = Color.FromArgb((Int16)red,(Int16)green,(Int16)blue);
+                m_HighlightedObject.m_LogicPanel.BackColor = Color.FromArgb(red, green, blue);
                 SetBorderStyle(m_HighlightedObject.m_LogicPanel, BorderStyle.Fixed3D);
             }
             else

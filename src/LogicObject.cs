@@ -159,7 +159,7 @@ using System.Collections.Generic;
 			float fontSize =  (float)( (8.25 - ( scaleAmount * 8.25) ) );
 			fontSize = fontSize < 4 ? 4 : fontSize; 
 			System.Drawing.Font oldFont = m_LogicPanel.Font;
-			m_LogicPanel.Font = new System.Drawing.Font("Microsoft Sans Serif", fontSize, ((System.Drawing.FontStyle)(FontStyle.Bold)), GraphicsUnit.Point, ((System.Byte)(0)));
+			m_LogicPanel.Font = new System.Drawing.Font("Microsoft Sans Serif", fontSize, FontStyle.Bold, GraphicsUnit.Point, ((System.Byte)(0)));
 			// Until the first Scale the panel shows the canvas's own font, which stays.
 			if (oldFont != m_LogicPanel.Parent.Font) oldFont.Dispose();
 		
