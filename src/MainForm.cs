@@ -172,12 +172,12 @@ namespace Editor
 			if((result & 4) == 4)	// Objects added or removed from scene
 			{
 				ObjectTree.ClearSelNodes();
-				((TreeView)ObjectTree).Nodes.Clear();
+				ObjectTree.Nodes.Clear();
 				RefreshSelection();
 				RebuildClassDefinitions();
 				// The object tree is rebuilt from the root ids. Class definitions are rebuilt
 				// first so every node gets a proxy of the current class type.
-				FillObjectTree(((TreeView)ObjectTree).Nodes, UIFramework.GetRootObjectIds());
+				FillObjectTree(ObjectTree.Nodes, UIFramework.GetRootObjectIds());
 			}
 			if((result & 2) == 2)	// Object members changed in dragwindow
 			{
@@ -213,16 +213,16 @@ namespace Editor
         private void ResetAll()
         {
             ClassTree.ClearSelNodes();
-            ((TreeView)ClassTree).Nodes.Clear();
+            ClassTree.Nodes.Clear();
             ObjectTree.ClearSelNodes();
-            ((TreeView)ObjectTree).Nodes.Clear();
+            ObjectTree.Nodes.Clear();
             UIFramework.Reset();
 
             // Clear type stuff
             this.EnumeratedTypes.Clear();
 
             FillClassTree();
-            this.FillObjectTree(((TreeView)ObjectTree).Nodes, UIFramework.GetObjectIds());
+            this.FillObjectTree(ObjectTree.Nodes, UIFramework.GetObjectIds());
 
         }
 
@@ -239,12 +239,12 @@ namespace Editor
 		private void RebuildClassDefinitions()
         {
             ClassTree.ClearSelNodes();
-            ((TreeView)ClassTree).Nodes.Clear();
+            ClassTree.Nodes.Clear();
             propertyGrid.SelectedObject = null;
             propertyGrid.SelectedObjects = null;
             FillClassTree();
             objectTable.Clear();
-            RebuildProxyObjects(((TreeView)ObjectTree).Nodes);
+            RebuildProxyObjects(ObjectTree.Nodes);
         }
 
         /// <summary>
@@ -1046,12 +1046,12 @@ namespace Editor
 			ObjectTree.AllowDrop = true;
 			this.ObjectTree.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.ObjectTree.HideSelection = false;
-			((TreeView)(this.ObjectTree)).ImageIndex = -1;
-			((TreeView)(this.ObjectTree)).LabelEdit = true;
-			((TreeView)(this.ObjectTree)).Name = "ObjectTree";
+			this.ObjectTree.ImageIndex = -1;
+			this.ObjectTree.LabelEdit = true;
+			this.ObjectTree.Name = "ObjectTree";
 			this.ObjectTree.RubberbandGradientBlend = new MWControlSuite.MWRubberbandGradientBlend[0];
 			this.ObjectTree.RubberbandGradientColorBlend = new MWControlSuite.MWRubberbandGradientColorBlend[0];
-			((TreeView)(this.ObjectTree)).SelectedImageIndex = -1;
+			this.ObjectTree.SelectedImageIndex = -1;
 			this.ObjectTree.TabIndex = 13;
 			this.ObjectTree.DoubleClick += new System.EventHandler(this.ObjectTree_DoubleClick);
 			this.ObjectTree.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.ObjectNodeSelected);
@@ -1068,12 +1068,12 @@ namespace Editor
 			// 
 			this.ClassTree.Dock						= System.Windows.Forms.DockStyle.Top;
 			this.ClassTree.HideSelection			= false;
-            ((TreeView)(this.ClassTree)).ImageIndex = -1;
+            this.ClassTree.ImageIndex = -1;
 			this.ClassTree.MultiSelect				= MWControlSuite.TreeViewMultiSelect.Off;
-			((TreeView)(this.ClassTree)).Name = "ClassTree";
+			this.ClassTree.Name = "ClassTree";
 			this.ClassTree.RubberbandGradientBlend = new MWControlSuite.MWRubberbandGradientBlend[0];
 			this.ClassTree.RubberbandGradientColorBlend = new MWControlSuite.MWRubberbandGradientColorBlend[0];
-			((TreeView)(this.ClassTree)).SelectedImageIndex = -1;
+			this.ClassTree.SelectedImageIndex = -1;
 			this.ClassTree.TabIndex					= 13;
 			this.ClassTree.DoubleClick				+= new System.EventHandler(this.ClassTreeItemDoubleClick);
 			this.ClassTree.AfterSelect				+= new System.Windows.Forms.TreeViewEventHandler(this.ObjectNodeSelected);
@@ -1534,7 +1534,7 @@ namespace Editor
 
 			if(FillClassTree())
 			{
-				FillObjectTree(((TreeView)ObjectTree).Nodes, UIFramework.GetRootObjectIds());
+				FillObjectTree(ObjectTree.Nodes, UIFramework.GetRootObjectIds());
 			}
 		}
 
@@ -1718,9 +1718,9 @@ namespace Editor
 					// calls rebuild only from the loaded file.
 					UIFramework.Reset();
 					ClassTree.ClearSelNodes();
-					((TreeView)ClassTree).Nodes.Clear();
+					ClassTree.Nodes.Clear();
 					ObjectTree.ClearSelNodes();
-					((TreeView)ObjectTree).Nodes.Clear();
+					ObjectTree.Nodes.Clear();
 
 					// Clear type stuff
 					this.EnumeratedTypes.Clear();
@@ -1732,7 +1732,7 @@ namespace Editor
 							m_SaveFile = path;
 						}
 						this.FillClassTree();
-						this.FillObjectTree(((TreeView)ObjectTree).Nodes, UIFramework.GetRootObjectIds());
+						this.FillObjectTree(ObjectTree.Nodes, UIFramework.GetRootObjectIds());
 						LoadWindowLayout();
 						this.Text = "UIEditor - " + path;
 
@@ -1893,7 +1893,7 @@ namespace Editor
 				}
 				else
 				{
-					TreeNode N = GetNodeById(((TreeView)ObjectTree).Nodes, Id);
+					TreeNode N = GetNodeById(ObjectTree.Nodes, Id);
 					if((N != null) && (N.Tag != null))
 					{
 						ObjectTree.SelectNode(N, false);
@@ -1925,7 +1925,7 @@ namespace Editor
 				// Force visible any object selected in the tree
 				foreach(String Id in selObj)
 				{
-					TreeNode N = GetNodeById(((TreeView)ObjectTree).Nodes, Id);
+					TreeNode N = GetNodeById(ObjectTree.Nodes, Id);
 					if((N != null) && (N.Tag != null))
 					{
 						// Expands every ancestor so the selected node is visible.
@@ -3106,14 +3106,14 @@ namespace Editor
 			if(filename.Length > 0)
 			{
 				ClassTree.ClearSelNodes();
-				((TreeView)ClassTree).Nodes.Clear();
+				ClassTree.Nodes.Clear();
 				ObjectTree.ClearSelNodes();
-				((TreeView)ObjectTree).Nodes.Clear();
+				ObjectTree.Nodes.Clear();
 				this.EnumeratedTypes.Clear();
 				if(UIFramework.LoadEditorFile(filename) == true)
 				{
 					this.FillClassTree();
-					this.FillObjectTree(((TreeView)ObjectTree).Nodes, UIFramework.GetRootObjectIds());
+					this.FillObjectTree(ObjectTree.Nodes, UIFramework.GetRootObjectIds());
 					LoadWindowLayout();
 					this.Text = "UIEditor - " + filename;
 				}
@@ -3404,11 +3404,11 @@ namespace Editor
 					{
 						if(m_Parent == null)
 						{
-							node							= ((TreeView)main.ObjectTree).Nodes.Add(m_ObjectName);
+							node							= main.ObjectTree.Nodes.Add(m_ObjectName);
 						}
 						else
 						{
-							TreeNode parent					= main.FindTreeNode(m_Parent.objectId, ((TreeView)main.ObjectTree).Nodes);
+							TreeNode parent					= main.FindTreeNode(m_Parent.objectId, main.ObjectTree.Nodes);
 							if(parent != null)
 							{
 								node						= parent.Nodes.Add(m_ObjectName);
@@ -3416,7 +3416,7 @@ namespace Editor
 							}
 							else
 							{
-								node						= ((TreeView)main.ObjectTree).Nodes.Add(m_ObjectName);
+								node						= main.ObjectTree.Nodes.Add(m_ObjectName);
 							}
 						}
 					}
