@@ -1633,7 +1633,6 @@ namespace Editor
 
 			if(filename.Length > 0)
 			{
-				String saveFileNoPath = "" + filename;
 				FileInfo fi				= new FileInfo(filename);
 				if(fi.Exists && ((fi.Attributes & FileAttributes.ReadOnly) != 0))
 				{
@@ -1644,7 +1643,7 @@ namespace Editor
 					SetWaitFormVisible(true);
 
 					m_SavePath				= filename;
-					m_SaveFile				= saveFileNoPath;
+					m_SaveFile				= filename;
 
 					SaveTimer.Enabled		= true;
 					m_AskForConfirmSaveAtEnd = false;
@@ -1680,7 +1679,7 @@ namespace Editor
 			
 		}
 
-		private void CollapseAllSelectedObject()
+		private void DeselectAllObjects()
 		{
 			ObjectTree.ClearSelNodes();
 			String[] selObj					= UIFramework.GetSelectedObjects();
@@ -1866,7 +1865,7 @@ namespace Editor
 			if(m_LoadingFile == true)
 			{
 				m_LoadingFile = false;
-				CollapseAllSelectedObject();
+				DeselectAllObjects();
 				return;
 			}
 
@@ -2326,13 +2325,13 @@ namespace Editor
 			ObjectProxy proxy				= (ObjectProxy)node.Tag;
 			if(proxy == null) return;
 
-			String cep						= UIFramework.GetEditorType(UIFramework.GetObjectClassName(proxy.objectId));
-			if(cep == "Logic")
+			String editorType				= UIFramework.GetEditorType(UIFramework.GetObjectClassName(proxy.objectId));
+			if(editorType == "Logic")
 			{
 				this.GetLogicEditor(proxy.objectId).Show();
 				this.GetLogicEditor(proxy.objectId).Focus();
 			}
-			else if(cep == "Timeline")
+			else if(editorType == "Timeline")
 			{
 				ShowTimelineEditor(proxy);
 			}
@@ -2490,10 +2489,10 @@ namespace Editor
 			m_AskForConfirmSaveAtEnd	= true;
 			ClassProxy classProxy				= (ClassProxy)classTable[ClassName];
 
-			String newClone						= SourceObjectId.Length > 0 ?
+			String newObjectId					= SourceObjectId.Length > 0 ?
 				UIFramework.CloneObject(SourceObjectId, "") :
 				UIFramework.CreateObject(ClassName, "");
-			if((newClone == null) || (newClone == ""))
+			if((newObjectId == null) || (newObjectId == ""))
 			{
 				MessageBox.Show("The object you are creating allows only one instance. Object not created.", "Error", MessageBoxButtons.OK);
 				return;
@@ -2501,12 +2500,12 @@ namespace Editor
 
 			if(ParentObjectId.Length > 0)
 			{
-				UIFramework.AddObject(newClone, ParentObjectId);
+				UIFramework.AddObject(newObjectId, ParentObjectId);
 			}
 
-			String name							= UIFramework.GetObjectName(newClone);
+			String name							= UIFramework.GetObjectName(newObjectId);
 			ObjectProxy proxy					= classProxy.CreateObject();
-			proxy.objectId						= newClone;
+			proxy.objectId						= newObjectId;
 			objectTable[proxy.objectId]			= proxy;
 
 			TreeNode newTreeNode				= NodeList.Add(name);
@@ -2519,7 +2518,7 @@ namespace Editor
 				{
 					if(propName == null || propName.Length < 1) continue;
 					
-					proxy.SetProperty(propName, UIFramework.GetObjectPropertyValue(newClone, propName));
+					proxy.SetProperty(propName, UIFramework.GetObjectPropertyValue(newObjectId, propName));
 				}
 			}
 		}
@@ -2602,18 +2601,18 @@ namespace Editor
 		/// </summary>
 		private void ObjectTree_KeyUp(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			bool temp = Ready;
+			bool oldState = Ready;
 			Ready = true;
 			MainForm_KeyUp(sender, e);
-			Ready = temp;
+			Ready = oldState;
 		}
 
 		private void ObjectTree_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			bool temp = Ready;
+			bool oldState = Ready;
 			Ready = true;
 			MainForm_KeyDown(sender, e);
-			Ready = temp;
+			Ready = oldState;
 		}
 
 		/// <summary>
@@ -3289,7 +3288,6 @@ namespace Editor
 				
 			if(m_SaveFile.Length > 0)
 			{
-				String saveFileNoPath = "" + m_SaveFile;
 				FileInfo fi				= new FileInfo(m_SaveFile);
 				if(fi.Exists && ((fi.Attributes & FileAttributes.ReadOnly) != 0))
 				{
@@ -3298,7 +3296,7 @@ namespace Editor
 				else
 				{
 					SetWaitFormVisible(true);
-					m_SavePath				= saveFileNoPath;
+					m_SavePath				= m_SaveFile;
 
 					SaveTimer.Enabled		= true;
 					m_AskForConfirmSaveAtEnd = false;
