@@ -256,18 +256,18 @@ namespace Editor
       // Slider value v becomes -v/100. Zooming in (v < 0) passes through linearly: v=-100 gives
       // 1.0. Zooming out is eased: v=50 gives 1-cos(-pi/4)=0.293, and 0.293^4 is about 0.0074,
       // sent as -0.0074.
-      double temp = (Convert.ToDouble(WorkSpace_Zoom.Value)/-100.0);
-      if (temp < 0)      
+      double zoom = (Convert.ToDouble(WorkSpace_Zoom.Value)/-100.0);
+      if (zoom < 0)      
       {      
-        temp = 1.0-Math.Cos(1.5707963267948966*temp);
-        temp = temp*temp*temp*temp;
+        zoom = 1.0-Math.Cos(Math.PI / 2 * zoom);
+        zoom = zoom*zoom*zoom*zoom;
         // The fourth power is never negative, so the sign is put back to mark zoom-out.
-        if (temp > 0.0) temp *= -1.0;
+        if (zoom > 0.0) zoom *= -1.0;
       }
       
       try
       {
-        UIFramework.SetEditorProperty("Zoom", ""+temp);
+        UIFramework.SetEditorProperty("Zoom", ""+zoom);
         // The offset is the crosshair position as a fraction of the view box, scaled to windowRec
         // and the current zoom. Y is negated before it is sent.
         UIFramework.SetEditorProperty("ScreenOffsetX", "" + (int)((pointAt.X  / (double)WorkSpace_CenterPanel.Width)*windowRec.Width*scaleAmount));
@@ -499,10 +499,10 @@ namespace Editor
       {
         // The value is clamped to the slider range -100..100, because assigning outside the
         // TrackBar range throws.
-        int temp = Convert.ToInt32(zoomAmount.Text);
-        if (temp > 100) temp = 100;
-        if (temp < -100) temp = -100;
-        WorkSpace_Zoom.Value = temp;
+        int zoom = Convert.ToInt32(zoomAmount.Text);
+        if (zoom > 100) zoom = 100;
+        if (zoom < -100) zoom = -100;
+        WorkSpace_Zoom.Value = zoom;
         UpdateZoom();
         CenterPanel();
       }
