@@ -37,7 +37,7 @@ namespace Editor
 		public System.Windows.Forms.CheckBox checkBox1;
         private System.Windows.Forms.TextBox textBox2;
         private System.Windows.Forms.Label label1;
-        public float KeySnap = (float) 0.1;
+        public float KeySnap = 0.1f;
 		private System.Windows.Forms.GroupBox groupBox1;
 		private System.Windows.Forms.Label label2;
 		private System.Windows.Forms.Label label3;
@@ -668,7 +668,6 @@ namespace Editor
                 }
                 else
                 {
-                    TimelinePropertyEntry track = (TimelinePropertyEntry)CurrentContextNode.Tag;
                     cm.MenuItems.Add("Remove Property", new EventHandler(DeleteObjectProperty));
                 }
             }
@@ -699,7 +698,7 @@ namespace Editor
             {
                 TimelinePropertyEntry track = (TimelinePropertyEntry) CurrentContextNode.Tag;
                 UIFramework.RemoveTimelineObjectProperty(GetObjectId(), track.obj.objectId, CurrentContextNode.Text);
-                treeView1.Controls.Remove(((TimelinePropertyEntry)CurrentContextNode.Tag).control);
+                treeView1.Controls.Remove(track.control);
                 track.control.Dispose();
       
                 CurrentContextNode.Remove();
@@ -776,7 +775,7 @@ namespace Editor
 			{
 				// Text that is not a number is ignored, so KeySnap keeps its last valid value
 				// while the user is typing.
-				KeySnap = (float)((double.Parse(textBox1.Text)));
+				KeySnap = (float)double.Parse(textBox1.Text);
 			}
 			catch(Exception)
 			{
@@ -855,7 +854,7 @@ namespace Editor
         {
             try
             {
-            if (e.KeyChar != 13)
+            if (e.KeyChar != (char)Keys.Enter)
                     return;
                 // The typed time goes to the framework in seconds, as the slider handler sends it.
                 // The slider position is worked out from its fraction of MaxTime.
@@ -949,7 +948,6 @@ namespace Editor
                         }
                         else
                         {
-                            TimelinePropertyEntry track = (TimelinePropertyEntry)CurrentContextNode.Tag;
                             TimelineContextMenu.MenuItems.Add("Remove Property", new EventHandler(DeleteObjectProperty));
                         }
                         TimelineContextMenu.Show(treeView1, new System.Drawing.Point(e.X, e.Y));
@@ -1005,8 +1003,8 @@ namespace Editor
             Pen blackPen = new Pen(Color.Black, 1);
             int mouseDownX;
             int mouseDownY;
-            int s = 12;
-            int s2 = 6;
+            int keyDiameter = 12;
+            int keyRadius = 6;
             bool LeftButtonDown = false;
             bool RightButtonDown = false;
             bool DraggingSelection = false;
@@ -1067,14 +1065,14 @@ namespace Editor
 
             public float GetMaxTime()
             {
-                float slast = 0;
+                float latest = 0;
 
                 foreach (KeyFrame key in keys.Values)
                 {
-                    if (key.Time > slast)
-                        slast = key.Time;
+                    if (key.Time > latest)
+                        latest = key.Time;
                 }
-                return slast;
+                return latest;
             }
 
             public float GetFiledTime(KeyFrame key)
@@ -1126,15 +1124,15 @@ namespace Editor
             {
                 int center_y = control.Height / 2;
 
-                // A hit only counts within s2 pixels of the track's centre line, both up and down
-                // and across, which matches the radius of the drawn key circles.
-                if (Math.Abs(Y - center_y) > this.s2)
+                // A hit only counts within keyRadius pixels of the track's centre line, both up and
+                // down and across, which matches the radius of the drawn key circles.
+                if (Math.Abs(Y - center_y) > this.keyRadius)
                     return null;
 
 
                 foreach (KeyFrame key in keys.GetValueList())
                 {
-                    if (Math.Abs(timeToX(key.Time) - X) <= s2)
+                    if (Math.Abs(timeToX(key.Time) - X) <= keyRadius)
                         return key;
                 }
                 return null;
@@ -1145,33 +1143,32 @@ namespace Editor
             {
                 int center_y = control.Height / 2;
                 e.Graphics.Clear(Color.White);
-                // Despite their names, max_x ends up as the leftmost key x and min_x as the
-                // rightmost, so the line runs from the first key to the last. With no keys it is
-                // drawn from 10000 to -1000.
-                int max_x=10000;
-                int min_x=-1000;
+                // The line runs from the leftmost key to the rightmost. With no keys it is drawn
+                // from 10000 to -1000.
+                int left_x=10000;
+                int right_x=-1000;
                 foreach (KeyFrame key in keys.GetValueList())
                 {                    
                     int x = timeToX(key.Time);
-                    if (x < max_x) max_x = x;
-                    if (x > min_x) min_x = x;
+                    if (x < left_x) left_x = x;
+                    if (x > right_x) right_x = x;
 
                 }
 
-                e.Graphics.DrawLine(blackPen, max_x, center_y, min_x, center_y);
+                e.Graphics.DrawLine(blackPen, left_x, center_y, right_x, center_y);
 
                 foreach (KeyFrame key in keys.GetValueList())
                 {
                     int x = timeToX(key.Time);
                     if (key.Selected)
                     {
-                        e.Graphics.FillEllipse(Brushes.Green, x - s2, center_y - s2, s, s);
-                        e.Graphics.DrawEllipse(blackPen, x - s2, center_y - s2, s, s);                    
+                        e.Graphics.FillEllipse(Brushes.Green, x - keyRadius, center_y - keyRadius, keyDiameter, keyDiameter);
+                        e.Graphics.DrawEllipse(blackPen, x - keyRadius, center_y - keyRadius, keyDiameter, keyDiameter);                    
                     }
                     else
                     {
-                        e.Graphics.FillEllipse(Brushes.Red, x - s2, center_y - s2, s, s);
-                        e.Graphics.DrawEllipse(blackPen, x - s2, center_y - s2, s, s);
+                        e.Graphics.FillEllipse(Brushes.Red, x - keyRadius, center_y - keyRadius, keyDiameter, keyDiameter);
+                        e.Graphics.DrawEllipse(blackPen, x - keyRadius, center_y - keyRadius, keyDiameter, keyDiameter);
 
                     }
                 }
@@ -1460,7 +1457,6 @@ namespace Editor
                                     return;
                             }
 
-                            keys.IndexOfKey(key.Time);
                             // The key is taken out of the sorted list before the collision search
                             // so that getKeyAt does not find the key itself at its old position.
                             keys.Remove(key.Time);
