@@ -452,8 +452,7 @@ namespace Editor
 					// canvas instance key and the list entry.
 					string logicId = UIFramework.AddLogicGroupObject(this.Name, op.objectId);
 
-					string className;
-					className = UIFramework.GetObjectClassName(op.objectId);
+					string className = UIFramework.GetObjectClassName(op.objectId);
 
 
 					UIFramework.GetObjectInputEvents(op.objectId);

@@ -199,10 +199,10 @@ namespace Editor
             // matched.
             for (int i = 0; i < m_LogicObjects.Count; i++)
             {
-                LogicObject temp = (LogicObject)m_LogicObjects[i];
-                if (temp.m_LogicName == id)
+                LogicObject obj = (LogicObject)m_LogicObjects[i];
+                if (obj.m_LogicName == id)
                 {
-                    return temp;
+                    return obj;
                 }
             }
             return null;
@@ -287,10 +287,10 @@ namespace Editor
             // input at the point is returned.
             for (int i = 0; i < m_LogicObjects.Count; i++)
             {
-                LogicObjectLinker plugin = ((LogicObject)m_LogicObjects[i]).GetInputAtPoint(pt);
-                if (plugin != null)
+                LogicObjectLinker input = ((LogicObject)m_LogicObjects[i]).GetInputAtPoint(pt);
+                if (input != null)
                 {
-                    return plugin;
+                    return input;
                 }
             }
 

@@ -211,8 +211,7 @@ using System.Collections.Generic;
             //------------------------------
 			if( numVisibleMethods > 0 )
 			{
-                System.Drawing.Graphics graphicsObj; 
-                graphicsObj = e.Graphics; 
+                System.Drawing.Graphics graphicsObj = e.Graphics;
 
                 m_PenToDraw.Color = Color.Blue;
 
@@ -293,8 +292,7 @@ using System.Collections.Generic;
 
 			if (numVisibleMethods > 0)
             {
-                System.Drawing.Graphics graphicsObj;
-                graphicsObj = e.Graphics;
+                System.Drawing.Graphics graphicsObj = e.Graphics;
 
                 Pen pen1 = new Pen(Color.Red, 2);
 
@@ -345,10 +343,10 @@ using System.Collections.Generic;
 
             for (int i = 0; i < this.m_OutputMethods.Count; i++)
             {
-                LogicObjectLinker temp = ((LogicObjectLinker)this.m_OutputMethods[i]);
-                if (temp.m_Visible == true)
+                LogicObjectLinker linker = ((LogicObjectLinker)this.m_OutputMethods[i]);
+                if (linker.m_Visible == true)
                 {
-                    temp.Scale(m_LogicManager.m_CurrentScale,(int)((count % 2 == 0) ? (System.Math.Ceiling((float)count / 2.0f) * 25.0) : (System.Math.Ceiling((float)count / 2.0f) * -25.0)));
+                    linker.Scale(m_LogicManager.m_CurrentScale,(int)((count % 2 == 0) ? (System.Math.Ceiling((float)count / 2.0f) * 25.0) : (System.Math.Ceiling((float)count / 2.0f) * -25.0)));
                     count++;
                 }
             }
@@ -361,10 +359,10 @@ using System.Collections.Generic;
 
             for (int i = 0; i < this.m_InputMethods.Count; i++)
             {
-                LogicObjectLinker temp = ((LogicObjectLinker)this.m_InputMethods[i]);
-                if (temp.m_Visible == true)
+                LogicObjectLinker linker = ((LogicObjectLinker)this.m_InputMethods[i]);
+                if (linker.m_Visible == true)
                 {
-                    temp.Scale(m_LogicManager.m_CurrentScale, (int)((count % 2 == 0) ? (System.Math.Ceiling((float)count / 2.0f) * 25.0) : (System.Math.Ceiling((float)count / 2.0f) * -25.0)));
+                    linker.Scale(m_LogicManager.m_CurrentScale, (int)((count % 2 == 0) ? (System.Math.Ceiling((float)count / 2.0f) * 25.0) : (System.Math.Ceiling((float)count / 2.0f) * -25.0)));
                     count++;
                 }
             }

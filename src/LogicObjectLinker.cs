@@ -382,10 +382,9 @@ namespace Editor
                         }
                         else
                         {
-                            bool result;
                             // The link is recorded locally only if UIFramework accepts it, keeping
                             // the editor and engine in step.
-                            result = UIFramework.LinkObjects(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OutputInputName, targetLinker.m_ParentObject.m_LogicName, targetLinker.m_OutputInputName);
+                            bool result = UIFramework.LinkObjects(m_ParentObject.m_LogicManager.m_GroupName, m_ParentObject.m_LogicName, m_OutputInputName, targetLinker.m_ParentObject.m_LogicName, targetLinker.m_OutputInputName);
                             if (result == true)
                             {
                                 m_LinkingTo.Add(targetLinker);

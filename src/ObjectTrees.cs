@@ -19,7 +19,7 @@ namespace Editor
 		public MWControlSuite.MWTreeView ObjectTree;
 		private System.ComponentModel.Container components = null;
 		private MainForm m_MainForm = null;
-		private EditorOptions editorProperties;
+		private EditorOptions editorOptions;
 
 		/// <summary>
 		/// The main form may be null. Key forwarding then does nothing.
@@ -28,7 +28,7 @@ namespace Editor
 		{
 			m_MainForm = mainForm;
 			InitializeComponent();
-			editorProperties = null;
+			editorOptions = null;
 		}
 
 		/// <summary>
@@ -36,7 +36,7 @@ namespace Editor
 		/// </summary>
 		public void SetEditorOptions( EditorOptions options )
 		{
-			editorProperties = options;
+			editorOptions = options;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -161,12 +161,12 @@ namespace Editor
 		/// </summary>
 		private void ObjectTrees_Move(object sender, System.EventArgs e)
 		{
-			if ( editorProperties != null )
+			if ( editorOptions != null )
 			{
-				editorProperties.m_ObjectsWindowLeft = this.Left;
-				editorProperties.m_ObjectsWindowTop = this.Top;
-				editorProperties.m_ObjectsWindowWidth = this.Width;
-				editorProperties.m_ObjectsWindowHeight = this.Height;
+				editorOptions.m_ObjectsWindowLeft = this.Left;
+				editorOptions.m_ObjectsWindowTop = this.Top;
+				editorOptions.m_ObjectsWindowWidth = this.Width;
+				editorOptions.m_ObjectsWindowHeight = this.Height;
 			}
 		}
 
@@ -175,12 +175,12 @@ namespace Editor
 		/// </summary>
 		private void ObjectTrees_Resize(object sender, System.EventArgs e)
 		{
-			if ( editorProperties != null )
+			if ( editorOptions != null )
 			{
-				editorProperties.m_ObjectsWindowLeft = this.Left;
-				editorProperties.m_ObjectsWindowTop = this.Top;
-				editorProperties.m_ObjectsWindowWidth = this.Width;
-				editorProperties.m_ObjectsWindowHeight = this.Height;
+				editorOptions.m_ObjectsWindowLeft = this.Left;
+				editorOptions.m_ObjectsWindowTop = this.Top;
+				editorOptions.m_ObjectsWindowWidth = this.Width;
+				editorOptions.m_ObjectsWindowHeight = this.Height;
 			}
 		}
 

@@ -16,20 +16,20 @@ namespace Editor
 		public System.Windows.Forms.TextBox ObjectClassName;
 		public System.Windows.Forms.PropertyGrid propertyGrid;
 		private System.ComponentModel.Container components = null;
-		private EditorOptions editorProperties;
+		private EditorOptions editorOptions;
 
 		/// <summary>
 		/// Settings start as null. Bounds are tracked only after SetEditorOptions.
 		/// </summary>
 		public PropertyGridWindow()
 		{
-			editorProperties = null;
+			editorOptions = null;
 			InitializeComponent();
 		}
 
 		public void SetEditorOptions( EditorOptions options )
 		{
-			editorProperties = options;
+			editorOptions = options;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -165,12 +165,12 @@ namespace Editor
 		/// </summary>
 		private void PropertyGridWindow_Move(object sender, System.EventArgs e)
 		{
-			if ( editorProperties != null )
+			if ( editorOptions != null )
 			{
-				editorProperties.m_PropertiesWindowLeft = this.Left;
-				editorProperties.m_PropertiesWindowTop = this.Top;
-				editorProperties.m_PropertiesWindowWidth = this.Width;
-				editorProperties.m_PropertiesWindowHeight = this.Height;
+				editorOptions.m_PropertiesWindowLeft = this.Left;
+				editorOptions.m_PropertiesWindowTop = this.Top;
+				editorOptions.m_PropertiesWindowWidth = this.Width;
+				editorOptions.m_PropertiesWindowHeight = this.Height;
 			}
 		}
 
@@ -179,12 +179,12 @@ namespace Editor
 		/// </summary>
 		private void PropertyGridWindow_Resize(object sender, System.EventArgs e)
 		{
-			if ( editorProperties != null )
+			if ( editorOptions != null )
 			{
-				editorProperties.m_PropertiesWindowLeft = this.Left;
-				editorProperties.m_PropertiesWindowTop = this.Top;
-				editorProperties.m_PropertiesWindowWidth = this.Width;
-				editorProperties.m_PropertiesWindowHeight = this.Height;
+				editorOptions.m_PropertiesWindowLeft = this.Left;
+				editorOptions.m_PropertiesWindowTop = this.Top;
+				editorOptions.m_PropertiesWindowWidth = this.Width;
+				editorOptions.m_PropertiesWindowHeight = this.Height;
 			}
 		}
 	}

@@ -720,13 +720,13 @@ namespace Editor
             if (objectNode == null)
                 return null;
 
-            TreeNode track = objectNode.Nodes.Add(propName);
+            TreeNode trackNode = objectNode.Nodes.Add(propName);
             objectNode.Expand();
 
             ObjectProxy obj = (ObjectProxy)objectNode.Tag;
             
-            TimelinePropertyEntry entry = new TimelinePropertyEntry(this, track, obj, propName);
-            track.Tag = entry;
+            TimelinePropertyEntry entry = new TimelinePropertyEntry(this, trackNode, obj, propName);
+            trackNode.Tag = entry;
             treeView1.Controls.Add(entry.control);
             if (CreateInFramework)
             {
